@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+using Lorvolin.Bus.AdminConsole.AC;
+
+namespace Lorvolin.Bus.AdminConsole.AcFileIO
+{
+    /// <summary>
+    /// Adds no members, so all reading and writing comes from the shared version 1.5x handling in
+    /// its base class.
+    /// </summary>
+    public class DataFileEu101v15x : DataFileEuEHLv15x
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public DataFileEu101v15x() : base() { }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+using Lorvolin.Bus.AdminConsole.AC;
+
+namespace Lorvolin.Bus.AdminConsole.AcFileIO
+{
+    /// <summary>
+    /// Adds no members, so all reading and writing comes from the shared version 1.3x handling in
+    /// its base class.
+    /// </summary>
+    public class DataFileEu201v13x : DataFileEuEHLv13x
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public DataFileEu201v13x() : base() { }
+    }
+}
