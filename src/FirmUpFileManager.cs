@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using Lorvolin.Bus.AdminConsole.AcCommon;
+using SystemAdmin = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -585,7 +585,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 SplitVersion(versionSystem, ref major, ref minor);
 
                 // 基準値より古ければERROR
-                if ((versionLimit_Major >= major) && (versionLimit_Minor > minor))
+                if ((versionLimit_Major > major) || ((versionLimit_Major == major) && (versionLimit_Minor > minor)))
                 {
                     return MakeDllRetCode(3006, 3032);
                 }
