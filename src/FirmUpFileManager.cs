@@ -32,6 +32,71 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
 		public Dictionary<string, List<FirmVerUpInfo>> FirmVerUpInfosFilesDic => m_FirmVerUpInfosFilesDic;
 
+		/// <summary>
+		/// The folder is only kept here; MakeFirmVerUpInfoFilesDic scans it.
+		/// </summary>
+		/// <param name="directory">Folder of firmware files (subfolders included)</param>
+		public FirmUpFileManager(string directory)
+		{
+			m_Directory = directory;
+		}
+
+		/// <summary>
+		/// Rebuilds the dictionaries from every file under the folder, subfolders included; files
+		/// that fail the name check are left out and a version that does not parse counts as 0.0.
+		/// A missing folder throws DirectoryNotFoundException and keeps the previous results; a
+		/// recorder package without a line break in its version file throws AdminConsoleException.
+		/// </summary>
+		public void MakeFirmVerUpInfoFilesDic()
+		{
+			string[] files = Directory.GetFiles(m_Directory, "*", SearchOption.AllDirectories);
+			m_MaxFirmVerUpInfoFilesDic = new Dictionary<string, FirmVerUpInfo>();
+			m_MaxIntermediateVersionFilesDic = null;
+			m_FirmVerUpInfosFilesDic = new Dictionary<string, List<FirmVerUpInfo>>();
+			foreach (string fullPath in files)
+			{
+				string fileName = null;
+				string firmwareName = null;
+				ResultCheckFirmwareFileName result = null;
+				int deviceType = 0;
+				int modelNo = 0;
+				if (IsFileNameCheckErrForContinue(fullPath, ref fileName, ref result, ref deviceType, ref modelNo, ref firmwareName))
+				{
+					continue;
+				}
+				FirmVerUpInfo info = new FirmVerUpInfo();
+				double.TryParse(GetVersion(result, fullPath), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out info.m_dVersion);
+				info.m_update = File.GetLastWriteTime(fullPath);
+				info.m_strFilePath = fullPath;
+				info.m_strFirmwareName = firmwareName;
+				if (!m_FirmVerUpInfosFilesDic.ContainsKey(firmwareName))
+				{
+					m_FirmVerUpInfosFilesDic.Add(firmwareName, new List<FirmVerUpInfo>());
+				}
+				m_FirmVerUpInfosFilesDic[firmwareName].Add(info);
+				FirmVerUpInfo maxInfo;
+				m_MaxFirmVerUpInfoFilesDic.TryGetValue(firmwareName, out maxInfo);
+				bool isMax;
+				if ((int)SystemAdmin.eSaDeviceKinds.SADEVICE_CAMERA == deviceType)
+				{
+					isMax = IsCamTypeMaxVersion(maxInfo, info);
+					MakeCamMaxIntermediateVersionFilesDic(s_IntermediateVersionList != null && s_IntermediateVersionList.Contains(info.m_dVersion), firmwareName, info);
+				}
+				else if ((int)SystemAdmin.eSaDeviceKinds.SADEVICE_DV == deviceType)
+				{
+					isMax = IsDecTypeMaxVersion(maxInfo, info);
+				}
+				else
+				{
+					isMax = IsRecTypeMaxVersion(maxInfo, info);
+				}
+				if (isMax)
+				{
+					m_MaxFirmVerUpInfoFilesDic[firmwareName] = info;
+				}
+			}
+		}
+
 		private string GetVersion(ResultCheckFirmwareFileName resultCheckFirmFile, string fullPath)
 		{
 			// A version taken from the file name wins; otherwise the parent folder name is parsed,
