@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Lorvolin.Bus.AdminConsole.AC;
 
 namespace Lorvolin.Bus.AdminConsole.AcFileIO
 {
