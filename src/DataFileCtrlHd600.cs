@@ -1,9 +1,4 @@
-using Lorvolin.CSV;
-using Lorvolin.Bus.AdminConsole.SACl01;
-using Lorvolin.PHY.MrnAvmHd600;
 using AdminCnsl01.Com;
-using static AdminCnsl01.Com.AcDocClass;
-using Lorvolin.DataAccess.Componets;
 using Lorvolin.Bus.AdminConsole.AcDocument;
 
 namespace Lorvolin.Bus.AdminConsole.AcFileIO
