@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using Lorvolin.Bus.AdminConsole.AcDocument;
-using static AdminCnsl01.Com.UtilSys;
 
 
 namespace Lorvolin.Bus.AdminConsole.AcFileIO

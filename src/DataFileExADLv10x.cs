@@ -1,8 +1,5 @@
 using System;
 using Lorvolin.Bus.AdminConsole.AcCommon;
-using Lorvolin.Bus.AdminConsole.AcCommon.Types;
-using Lorvolin.Bus.AdminConsole.AcCommon.Utity.BatchProcess;
-using Lorvolin.Bus.AdminConsole.AcCommon.Utity.Common;
 using Lorvolin.Bus.AdminConsole.AcDocument;
 
 namespace Lorvolin.Bus.AdminConsole.AcFileIO

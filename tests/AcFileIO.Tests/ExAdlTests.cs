@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using Lorvolin.Bus.AdminConsole.AcDocument;
+using Lorvolin.Bus.AdminConsole.AcFileIO;
+using Xunit;
+
+namespace AcFileIO.Tests
+{
+    public class ExAdlTests : IDisposable
+    {
+        private const int V10Size = 479888, Rev11Size = 479976, Rev13Size = 480120;
+        private const ushort V10Ver = 0xF6FD, Rev11Ver = 0xF6FC, Rev13Ver = 0xF6FB;
+
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "exadl-" + Guid.NewGuid().ToString("N"));
+
+        public ExAdlTests()
+        {
+            Directory.CreateDirectory(m_dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_dir, true);
+        }
+
+        /// <summary>Writes every block sum the load path of a file of this size checks (the whole-file sum last).</summary>
+        private static SetupFileMaker Sums(SetupFileMaker file)
+        {
+            file.Sum(479844, 16, 479860).Sum(479864, 20, 479884);
+            if (file.Buf.Length >= Rev11Size)
+            {
+                file.Sum(479888, 76, 479972);
+            }
+            if (file.Buf.Length >= Rev13Size)
+            {
+                file.Sum(479976, 140, 480116);
+            }
+            return file.Sum(0, 479840, 479840);
+        }
+
+        private string Save(SetupFileMaker file, string name = "setup.dat")
+        {
+            return file.Save(Path.Combine(m_dir, name));
+        }
+
+        private static int Int(RecProperties rec, int id, int i = -1, int j = -1)
+        {
+            int value = -1;
+            Assert.True((i < 0) ? rec.GetValue(id, ref value) : (j < 0) ? rec.GetValue(id, i, ref value) : rec.GetValue(id, i, j, ref value));
+            return value;
+        }
+
+        private static string Str(RecProperties rec, int id, int i = -1)
+        {
+            string value = null;
+            Assert.True((i < 0) ? rec.GetValue(id, ref value) : rec.GetValue(id, i, ref value));
+            return value;
+        }
+
+        [Fact]
+        public void ValidSetupFile_AcceptsRev11File()
+        {
+            Assert.Equal(3000, new DataFileEx310Rev11().ValidSetupFile(Save(new SetupFileMaker(Rev11Size, Rev11Ver, 0x20))));
+        }
+
+        [Fact]
+        public void LoadSetupFile_Rev10ReadsV10xFile()
+        {
+            // record 1 of the 392-byte table starts at 477; block 1 of the 204-byte table starts at 77476
+            string path = Save(Sums(new SetupFileMaker(V10Size, V10Ver, 0x20)
+                .Byte(16, 7).Word(24, 0x1234).Word(28, 0x0102)
+                .Text(480, "CAM-2").Word(514, 0x0BB8).Byte(77479, 9)
+                .Text(77116, "EX-ADL").Byte(308653, 1)
+                .Byte(479844, 5).Text(479864, "pw123456")));
+            RecProperties rec = new RecProperties();
+
+            Assert.Equal(3000, new DataFileEx310Rev10().LoadSetupFile(path, rec));
+
+            Assert.Equal(0x20, Int(rec, 477));
+            Assert.Equal(0xF6 + 0xFD, Int(rec, 481));
+            Assert.Equal(7, Int(rec, 20));
+            Assert.Equal(0x1234, Int(rec, 862));
+            Assert.Equal(0x0102, Int(rec, 865));
+            Assert.Equal("CAM-2", Str(rec, 487, 1));
+            Assert.Equal(3000, Int(rec, 488, 1));
+            Assert.Equal(9, Int(rec, 503, 1, 3));
+            Assert.Equal("EX-ADL", Str(rec, 920));
+            Assert.Equal(1, Int(rec, 572));
+            Assert.Equal(5, Int(rec, 1057));
+            Assert.Equal("pw123456", Str(rec, 1063));
+        }
+
+        [Fact]
+        public void SaveSetupFile_Rev13WritesItemsThatLoadBack()
+        {
+            string path = Save(Sums(new SetupFileMaker(Rev13Size, Rev13Ver, 0x20).Text(77116, "kept")));
+            RecProperties rec = new RecProperties();
+            int[] ids = { 1064, 1065, 1066, 1067, 1070, 1071, 1072, 1073, 1074 };
+            foreach (int id in ids)
+            {
+                rec.SetValue(id, id - 1060);
+            }
+            rec.SetValue(1068, "user");
+            rec.SetValue(1069, "パス");
+            for (int i = 0; i < 128; i++)
+            {
+                rec.SetValue(1075, i, 255 - i);
+            }
+
+            Assert.Equal(3000, new DataFileEx310Rev13().SaveSetupFile(rec, path));
+
+            RecProperties loaded = new RecProperties();
+            Assert.Equal(3000, new DataFileEx310Rev13().LoadSetupFile(path, loaded));
+            Assert.Equal(ids.Select(id => id - 1060), ids.Select(id => Int(loaded, id)));
+            Assert.Equal("user", Str(loaded, 1068));
+            Assert.Equal("パス", Str(loaded, 1069));
+            Assert.Equal(Enumerable.Range(0, 128).Select(i => 255 - i), Enumerable.Range(0, 128).Select(i => Int(loaded, 1075, i)));
+            Assert.Equal("kept", Str(loaded, 920));
+        }
+
+        [Fact]
+        public void LoadSetupFileCsv_Rev13GivesRev11AndRev13Rows()
+        {
+            string path = Save(Sums(new SetupFileMaker(Rev13Size, Rev13Ver, 0x20)
+                .Byte(479888, 1).Text(479892, "user").Byte(479784, 2).Byte(479988 + 5, 7)));
+            List<RecStructData> rows = new List<RecStructData>();
+
+            Assert.Equal(3000, new DataFileExAdlRev13().LoadSetupFileCsv(path, ref rows, "EX310"));
+
+            // 6 rows from the Rev11 block, 5 + 128 from the Rev13 block
+            Assert.Equal(139, rows.Count);
+            Assert.Equal("1", rows.Single(r => r.ItemName == "sPortAuth.bMode").Value);
+            Assert.Equal("user", rows.Single(r => r.ItemName == "sPortAuth.bUserName").Value);
+            Assert.Equal("2", rows.Single(r => r.ItemName == "sMaintenance.bSetupErrDetect").Value);
+            Assert.Equal("7", rows.Single(r => r.ItemName == "sMltAi.bCam[5]").Value);
+        }
+
+        [Fact]
+        public void ValidSetupFile_RejectsWrongVersionAndSize()
+        {
+            DataFileEx310Rev11 rev11 = new DataFileEx310Rev11();
+            Assert.Equal(3024, rev11.ValidSetupFile(Save(new SetupFileMaker(V10Size, V10Ver, 0x20), "v10.dat")));
+            Assert.Equal(3022, rev11.ValidSetupFile(Save(new SetupFileMaker(Rev11Size - 1, Rev11Ver, 0x20), "short.dat")));
+        }
+
+        [Theory]
+        [InlineData(479840)] // whole file
+        [InlineData(479860)] // 479844..479859
+        [InlineData(479884)] // 479864..479883
+        [InlineData(479972)] // Rev11 block
+        [InlineData(480116)] // Rev13 block
+        public void LoadSetupFile_BrokenSumGivesChecksumCode(int sumOffset)
+        {
+            SetupFileMaker file = Sums(new SetupFileMaker(Rev13Size, Rev13Ver, 0x20));
+            file.Buf[sumOffset] ^= 0x01;
+
+            Assert.Equal(3023, new DataFileEx310Rev13().LoadSetupFile(Save(file), new RecProperties()));
+        }
+
+        [Fact]
+        public void LoadSetupFileCsv_RejectsOtherDeviceAndBrokenBlockSum()
+        {
+            List<RecStructData> rows = new List<RecStructData>();
+            DataFileExAdlRev13 rev13 = new DataFileExAdlRev13();
+            Assert.Equal(3014, rev13.LoadSetupFileCsv(Save(Sums(new SetupFileMaker(Rev13Size, Rev13Ver, 0x21)), "dev.dat"), ref rows, "EX310"));
+
+            SetupFileMaker file = Sums(new SetupFileMaker(Rev13Size, Rev13Ver, 0x20));
+            file.Buf[479972] ^= 0x01;
+            Assert.Equal(3023, rev13.LoadSetupFileCsv(Save(file, "sum.dat"), ref rows, "EX310"));
+            Assert.Empty(rows);
+        }
+    }
+}
