@@ -8,22 +8,10 @@ using Xunit;
 
 namespace AcFileIO.Tests
 {
-    public class EuEhlTests : IDisposable
+    public class EuEhlTests : TempDirTest
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "acfileio-eu-" + Guid.NewGuid().ToString("N"));
-
-        public EuEhlTests()
-        {
-            Directory.CreateDirectory(m_dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_dir, true);
-        }
-
         /// <summary>An EU file of the given level (10, 13, 14, 15) with every block sum right.</summary>
-        internal static SetupFileMaker EuFile(int level, byte device = 26)
+        private static SetupFileMaker EuFile(int level, byte device = 26)
         {
             int[] sizes = { 122900, 122944, 123032, 123064 };
             ushort[] versions = { 63743, 63741, 63740, 63739 };
@@ -33,25 +21,7 @@ namespace AcFileIO.Tests
                 .Text(88, "cam-one")            // 487[0]
                 .Text(380, "\x01\x02\x03\x04\x05\x06")   // 490[0]
                 .Byte(75698, 2);                // 1061 (v13x)
-            return Seal(file, level);
-        }
-
-        internal static SetupFileMaker Seal(SetupFileMaker file, int level)
-        {
-            file.Sum(0, 122896, 122896);
-            if (13 <= level)
-            {
-                file.Sum(122900, 16, 122916).Sum(122920, 20, 122940);
-            }
-            if (14 <= level)
-            {
-                file.Sum(122944, 76, 123028);
-            }
-            if (15 <= level)
-            {
-                file.Sum(123032, 28, 123060);
-            }
-            return file;
+            return file.SealEhl();
         }
 
         [Fact]
@@ -85,7 +55,7 @@ namespace AcFileIO.Tests
 
             rec = new RecProperties();
             SetupFileMaker v15 = EuFile(15).Byte(123032, 4).Byte(123044 + 15, 9).Text(122948, "user");
-            Assert.Equal(3000, new DataFileEu101v15x().LoadSetupFile(Seal(v15, 15).Save(Path.Combine(m_dir, "v15.dat")), rec));
+            Assert.Equal(3000, new DataFileEu101v15x().LoadSetupFile(v15.SealEhl().Save(Path.Combine(m_dir, "v15.dat")), rec));
             rec.GetValue((int)StIdNm.ID_MBE_N13_B33, ref value);
             Assert.Equal(2, value);
             rec.GetValue((int)StIdNm.ID_MBE_N34_MLT_AI_B0_BYTE, ref value);
@@ -158,7 +128,7 @@ namespace AcFileIO.Tests
         public void LoadSetupFileCsv_ReturnsTheLevelRows()
         {
             SetupFileMaker v14 = EuFile(14).Byte(122944, 3).Text(122948, "user");
-            string path = Seal(v14, 14).Save(Path.Combine(m_dir, "csv.dat"));
+            string path = v14.SealEhl().Save(Path.Combine(m_dir, "csv.dat"));
             List<RecStructData> rows = new List<RecStructData>();
             Assert.Equal(3000, new DataFileEu201v14x().LoadSetupFileCsv(path, ref rows, "EU201"));
             Assert.Equal(20, rows.Count);

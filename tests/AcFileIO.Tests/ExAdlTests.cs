@@ -9,22 +9,10 @@ using Xunit;
 
 namespace AcFileIO.Tests
 {
-    public class ExAdlTests : IDisposable
+    public class ExAdlTests : TempDirTest
     {
         private const int V10Size = 479888, Rev11Size = 479976, Rev13Size = 480120;
         private const ushort V10Ver = 0xF6FD, Rev11Ver = 0xF6FC, Rev13Ver = 0xF6FB;
-
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "exadl-" + Guid.NewGuid().ToString("N"));
-
-        public ExAdlTests()
-        {
-            Directory.CreateDirectory(m_dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_dir, true);
-        }
 
         /// <summary>Writes every block sum the load path of a file of this size checks (the whole-file sum last).</summary>
         private static SetupFileMaker Sums(SetupFileMaker file)

@@ -9,20 +9,8 @@ using Xunit;
 
 namespace AcFileIO.Tests
 {
-    public class FirmUpFileManagerTests : IDisposable
+    public class FirmUpFileManagerTests : TempDirTest
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "fw-" + Guid.NewGuid().ToString("N"));
-
-        public FirmUpFileManagerTests()
-        {
-            Directory.CreateDirectory(m_dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_dir, true);
-        }
-
         private string Tgz(string name, string verText)
         {
             return VersionUpFileTests.MakeTgz(Path.Combine(m_dir, name), new Dictionary<string, string> { { "system/hd300ver.txt", verText } });

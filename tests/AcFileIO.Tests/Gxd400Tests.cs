@@ -6,20 +6,8 @@ using Xunit;
 
 namespace AcFileIO.Tests
 {
-    public class Gxd400Tests : IDisposable
+    public class Gxd400Tests : TempDirTest
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "acfileio-" + Guid.NewGuid().ToString("N"));
-
-        public Gxd400Tests()
-        {
-            Directory.CreateDirectory(m_dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_dir, true);
-        }
-
         /// <summary>Model word 0x01FC stored big-endian at offset 6.</summary>
         private string MakeFile(string name, int size, byte hi, byte lo)
         {

@@ -9,10 +9,8 @@ using Xunit;
 
 namespace AcFileIO.Tests
 {
-    public class NuEhlTests : IDisposable
+    public class NuEhlTests : TempDirTest
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "acfileio-" + Guid.NewGuid().ToString("N"));
-
         /// <summary>Offsets of the one-byte items NuEHLv13x/14x (1053-1067) and v15x (1070-1074) read.</summary>
         private static readonly Dictionary<int, int> s_byteItems = new Dictionary<int, int>
         {
@@ -21,34 +19,9 @@ namespace AcFileIO.Tests
             { 1067, 122945 }, { 1070, 122840 }, { 1071, 123032 }, { 1072, 123033 }, { 1073, 123034 }, { 1074, 123035 },
         };
 
-        public NuEhlTests()
-        {
-            Directory.CreateDirectory(m_dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_dir, true);
-        }
-
-        /// <summary>Stores every block sum the NU levels up to the file's size check, then saves the file.</summary>
         private string Seal(SetupFileMaker file, string name)
         {
-            int size = file.Buf.Length;
-            file.Sum(0, 122896, 122896);
-            if (size >= 122944)
-            {
-                file.Sum(122900, 16, 122916).Sum(122920, 20, 122940);
-            }
-            if (size >= 123032)
-            {
-                file.Sum(122944, 76, 123028);
-            }
-            if (size >= 123064)
-            {
-                file.Sum(123032, 28, 123060);
-            }
-            return file.Save(Path.Combine(m_dir, name));
+            return file.SealEhl().Save(Path.Combine(m_dir, name));
         }
 
         [Fact]

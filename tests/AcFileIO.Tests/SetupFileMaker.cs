@@ -45,6 +45,25 @@ namespace AcFileIO.Tests
             }
         }
 
+        /// <summary>Stores every EHL (EU/NU) block sum a file of this size carries: v10x main, v13x, v14x, v15x.</summary>
+        public SetupFileMaker SealEhl()
+        {
+            Sum(0, 122896, 122896);
+            if (122944 <= Buf.Length)
+            {
+                Sum(122900, 16, 122916).Sum(122920, 20, 122940);
+            }
+            if (123032 <= Buf.Length)
+            {
+                Sum(122944, 76, 123028);
+            }
+            if (123064 <= Buf.Length)
+            {
+                Sum(123032, 28, 123060);
+            }
+            return this;
+        }
+
         public string Save(string path)
         {
             File.WriteAllBytes(path, Buf);

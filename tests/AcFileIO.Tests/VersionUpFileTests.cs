@@ -12,20 +12,8 @@ using Xunit;
 
 namespace AcFileIO.Tests
 {
-    public class VersionUpFileTests : IDisposable
+    public class VersionUpFileTests : TempDirTest
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "acfileio-" + Guid.NewGuid().ToString("N"));
-
-        public VersionUpFileTests()
-        {
-            Directory.CreateDirectory(m_dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_dir, true);
-        }
-
         /// <summary>Writes a gzip'd tar holding the given inner files.</summary>
         internal static string MakeTgz(string path, Dictionary<string, string> files)
         {
