@@ -64,6 +64,25 @@ namespace AcFileIO.Tests
             return this;
         }
 
+        /// <summary>Stores every ADL (EX/NX) block sum a file of this size carries: main, Rev10, Rev11, Rev12, Rev13 blocks.</summary>
+        public SetupFileMaker SealAdl()
+        {
+            Sum(0, 479840, 479840).Sum(479844, 16, 479860);
+            if (479888 <= Buf.Length)
+            {
+                Sum(479864, 20, 479884);
+            }
+            if (479976 <= Buf.Length)
+            {
+                Sum(479888, 76, 479972);
+            }
+            if (480120 <= Buf.Length)
+            {
+                Sum(479976, 140, 480116);
+            }
+            return this;
+        }
+
         public string Save(string path)
         {
             File.WriteAllBytes(path, Buf);
