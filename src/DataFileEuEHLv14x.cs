@@ -94,20 +94,19 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             //ユーザー名を格納
             propRec.GetValue((int)StIdNm.ID_MBE_N33_PORTUSERNAME, ref strVal);
-            // Only the encoded bytes are copied; nothing is written past them, so any bytes left
-            // in the field from before stay in the buffer.
+            // At most 33 encoded bytes are copied, and the rest of the 33-byte field is cleared.
             strBytes = utf8.GetBytes(strVal);
-            for (count_val = 0; count_val < strBytes.Length; count_val++)
+            for (count_val = 0; count_val < 33; count_val++)
             {
-                *((byte*)pDat + 122948 + count_val) = strBytes[count_val];
+                *((byte*)pDat + 122948 + count_val) = (count_val < strBytes.Length) ? strBytes[count_val] : (byte)0;
             }
 
             //パスワードを格納
             propRec.GetValue((int)StIdNm.ID_MBE_N33_PORTPASSWORD, ref strVal);
             strBytes = utf8.GetBytes(strVal);
-            for (count_val = 0; count_val < strBytes.Length; count_val++)
+            for (count_val = 0; count_val < 33; count_val++)
             {
-                *((byte*)pDat + 122984 + count_val) = strBytes[count_val];
+                *((byte*)pDat + 122984 + count_val) = (count_val < strBytes.Length) ? strBytes[count_val] : (byte)0;
             }
 
             //GPHチェックサム計算

@@ -95,35 +95,28 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             propRec.GetValue(1067, ref nVal32);
             *((byte*)(pDat) + 479889) = (byte)nVal32;
 
-            // Encoded bytes are copied as they are, with no terminator written; an empty string
-            // writes nothing and the bytes already in the field stay.
+            // At most 33 encoded bytes are copied, and the rest of the 33-byte field is cleared.
             propRec.GetValue(1068, ref strVal);
             abStr = new byte[(enc.GetByteCount(strVal))];
             abStr = enc.GetBytes(strVal);
             ii = 0;
-            if (0 < abStr.Length)
+            pPtr = ((byte*)(pDat) + 479892);
+            do
             {
-                pPtr = ((byte*)(pDat) + 479892);
-                do
-                {
-                    *((byte*)((pPtr) + ii)) = abStr[ii];
-                    ii += 1;
-                } while (ii < abStr.Length);
-            }
+                *((byte*)((pPtr) + ii)) = (ii < abStr.Length) ? abStr[ii] : (byte)0;
+                ii += 1;
+            } while (ii < 33);
 
             propRec.GetValue(1069, ref strVal);
             abStr = new byte[(enc.GetByteCount(strVal))];
             abStr = enc.GetBytes(strVal);
             ii = 0;
-            if (0 < abStr.Length)
+            pPtr = ((byte*)(pDat) + 479928);
+            do
             {
-                pPtr = ((byte*)(pDat) + 479928);
-                do
-                {
-                    *((byte*)((pPtr) + ii)) = abStr[ii];
-                    ii += 1;
-                } while (ii < abStr.Length);
-            }
+                *((byte*)((pPtr) + ii)) = (ii < abStr.Length) ? abStr[ii] : (byte)0;
+                ii += 1;
+            } while (ii < 33);
 
             //チェックサム作成
             *((ushort*)((byte*)(pDat) + 479840)) = SETUP_SumValue(((byte*)(pDat)), (479840));

@@ -102,21 +102,20 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             *((sbyte*)((long)(pDat) + 122945)) = (sbyte)nWk;          // 122945|sPortAuth.bEapMethod
             string strWk = null;
             propRec.GetValue(1068, ref strWk);
-            // At most 33 bytes are copied, and the rest of the field is not cleared. A shorter
-            // string therefore leaves whatever bytes were in the buffer, and a longer one is cut
-            // off, possibly in the middle of a UTF-8 character.
+            // At most 33 bytes are copied, and the rest of the field is cleared. A longer string
+            // is cut off, possibly in the middle of a UTF-8 character.
             abytWk = new byte[utf8Encoding.GetByteCount(strWk)];
             abytWk = utf8Encoding.GetBytes(strWk);
-            for (nPos = 0; nPos < Math.Min(abytWk.Length, 0x21); nPos++)
+            for (nPos = 0; nPos < 0x21; nPos++)
             {
-                *((byte*)((long)(pDat) + 122948 + nPos)) = abytWk[nPos];
+                *((byte*)((long)(pDat) + 122948 + nPos)) = (nPos < abytWk.Length) ? abytWk[nPos] : (byte)0;
             }
             propRec.GetValue(1069, ref strWk);
             abytWk = new byte[utf8Encoding.GetByteCount(strWk)];
             abytWk = utf8Encoding.GetBytes(strWk);
-            for (nLen = 0; nLen < Math.Min(abytWk.Length, 0x21); nLen++)
+            for (nLen = 0; nLen < 0x21; nLen++)
             {
-                *((byte*)((long)(pDat) + 122984 + nLen)) = abytWk[nLen];
+                *((byte*)((long)(pDat) + 122984 + nLen)) = (nLen < abytWk.Length) ? abytWk[nLen] : (byte)0;
             }
 
             *((ushort*)((long)(pDat) + 122896)) = this.SETUP_SumValue((byte*)pDat, 122896); // SETUP122896バイト

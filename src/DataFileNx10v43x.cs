@@ -167,7 +167,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     return nRet;
                 }
 
-                nRet = CheckSizeBinAll(dwFileLen);
+                // A file stamped 0xFCEA must have this level's size, not an older level's.
+                nRet = (GetSoftwareVersion() == version) ? CheckSizeBin(dwFileLen) : CheckSizeBinAll(dwFileLen);
                 if (RC.OK != nRet)
                 {
                     AppLog.WriteOld("Size Error!:" + 206);

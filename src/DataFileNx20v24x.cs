@@ -132,7 +132,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                                                     , -1, -1, -1));
                 tempRec.Dispose();
 
-                if (tempPropRec.GetString(1012, *((byte*)((byte*)pDat + 103925))
+                if (tempPropRec.GetString(1013, *((byte*)((byte*)pDat + 103925))
                                          , ref data) != 0)
                     data = string.Empty;
                 recProp.Add(tempRec = new RecStructData("sDisplay.sMainMoni.sExt.bNoFitModeFull", data

@@ -47,7 +47,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             // new check sum
             *((ushort*)((byte*)pDat+119448)) =
-                SETUP_SumValue((byte*)pDat, 119416);
+                SETUP_SumValue((byte*)pDat, 119448);
 
             // 新規項目 QSUP-209 Start
             propRec.SetValue((int)StructId.LSID_True,
@@ -134,8 +134,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 {
                     System.UInt16 verSum;
                     System.UInt16 verOrg;
-                    verSum = SETUP_SumValue((byte*)((byte*)pDat+125324), 8);
-                    verOrg = *(System.UInt16*)((byte*)pDat+125332);
+                    verSum = SETUP_SumValue((byte*)((byte*)pDat+125336), 8);
+                    verOrg = *(System.UInt16*)((byte*)pDat+125344);
                     if (verSum != verOrg)
                     {
                         AppLog.WriteOld(string.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]",

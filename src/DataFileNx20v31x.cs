@@ -96,12 +96,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             data = enc.GetBytes(str);
             work = 0;
             int copyLen = FitUtf8Length(data, 33);
-            if (0 < copyLen)
             {
                 byte* pSrc = (byte*)((byte*)pDat+125356);
-                for (work = 0 ; work < copyLen ; work++)
+                for (work = 0 ; work < 33 ; work++)
                 {
-                    *pSrc = data[work];
+                    *pSrc = (work < copyLen) ? data[work] : (byte)0;
                     pSrc++;
                 }
             }
@@ -112,12 +111,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             data = enc.GetBytes(str);
             int i = 0;
             copyLen = FitUtf8Length(data, 33);
-            if (0 < copyLen)
             {
                 byte* pSrc = (byte*)((byte*)pDat+125392);
-                for (i = 0 ; i < copyLen ; i++)
+                for (i = 0 ; i < 33 ; i++)
                 {
-                    *pSrc = data[i];
+                    *pSrc = (i < copyLen) ? data[i] : (byte)0;
                     pSrc++;
                 }
             }
@@ -163,7 +161,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
                 RecStructData d;
                 d = new RecStructData(
-                    "sNwSnmpExt.bUserName"
+                    "sNwSnmpExt.bLogin"
                     ,strProp
                     ,6010015
                     ,6060047

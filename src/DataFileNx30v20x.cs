@@ -78,17 +78,14 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			byte[] b = u8Enc.GetBytes(val);
 			int nLoop = 0;
 			// Longer UTF-8 passwords are cut at 33 bytes, so a multi-byte character at the limit
-			// can be split. An empty password copies nothing and leaves the old bytes in place.
+			// can be split. The rest of the 33-byte field is cleared.
 			int nCopyLen = Math.Min(b.Length, 33);
-			if (0 < nCopyLen)
+			void* p = (void*)((nint)pDat + 120860);
+			do
 			{
-				void* p = (void*)((nint)pDat + 120860);
-				do
-				{
-					*(byte*)((nint)p + nLoop) = b[nLoop];
-					nLoop++;
-				} while (nLoop < nCopyLen);
-			}	
+				*(byte*)((nint)p + nLoop) = (nLoop < nCopyLen) ? b[nLoop] : (byte)0;
+				nLoop++;
+			} while (nLoop < 33);
 	
 			*((ushort*)((nint)pDat +120896)) = SETUP_SumValue((byte*)Tp, 40);
 			return 3000;

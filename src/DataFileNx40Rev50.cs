@@ -180,7 +180,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                         (recData as IDisposable)?.Dispose();
 
                         // The camera byte is exported under the user-level item name and, further
-                        // down, the authority byte under start-monitor. A value with no lookup
+                        // down, the start-monitor byte under start-monitor. A value with no lookup
                         // text exports as an empty string rather than failing.
                         if (0 != propRec.GetString(TblID.TBID_SMONI_ADD_CAMERA, (int)*(pUsrExt + 37), ref strText))
                         {
@@ -192,7 +192,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                         recProp.Add(recData);
                         (recData as IDisposable)?.Dispose();
 
-                        if (0 != propRec.GetString(TblID.TBID_SMONI_ADD_AUTH, (int)*(pUsrExt + 38), ref strText))
+                        if (0 != propRec.GetString(TblID.TBID_SMONI_ADD_START_MONI, (int)*(pUsrExt + 39), ref strText))
                         {
                             strText = string.Empty;
                         }

@@ -116,25 +116,19 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     u8Buf = u8.GetBytes(bName);
                     int nLength = 0;
 
-                    // An empty name writes nothing, so whatever bytes the buffer already holds in
-                    // that slot stay as they are.
-                    if (0 < u8Buf.Length)
                     {
-                        // Copies the UTF-8 bytes one by one without a terminator or a length
-                        // limit; the slot holds 52 bytes before the message id at +0x34, so longer
-                        // names run into it.
+                        // Copies at most the 49 bytes that the load reads, and clears the rest of
+                        // them; the slot holds 52 bytes before the message id at +0x34.
                         do
                         {
-                            *((byte*)pDat + 320460 - 0x34 + 56 * no + nLength) = u8Buf[nLength];
+                            *((byte*)pDat + 320460 - 0x34 + 56 * no + nLength) = (nLength < u8Buf.Length) ? u8Buf[nLength] : (byte)0;
 
-                            if (++nLength >= u8Buf.Length)
+                            if (++nLength >= 16 * 3 + 1)
                             {
                                 break;
                             }
                         } while (true);
                     }
-                    // The message id is written after the name, so it wins over any name bytes
-                    // that reach offset 320460 + 56 * no.
                     propRec.GetValue(RecPropPara.RP_SEC_SEXT_ALARM_S_ALARM_ARRAY_W_MSG_ID, no, out val);
                     *(short*)((byte*)pDat + 320460 + 56 * no) = (short)val;//default:0 //メッセージ
                 }

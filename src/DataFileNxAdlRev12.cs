@@ -138,49 +138,33 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // 認証情報ID（要注意！）
             //-------------------------------
             propRec.GetValue(1068, ref str);
-            // Only the encoded bytes are copied, with no terminator, so whatever the field held
-            // beyond them in the buffer stays in place.
+            // At most 33 encoded bytes are copied, and the rest of the 33-byte field is cleared.
             baStr = new byte[encoding.GetByteCount(str)];
             baStr = encoding.GetBytes(str);
-            // An empty string writes nothing, and the previous field contents are left as they
-            // were.
-            if (0 < baStr.Length)
-            {
-                ptr = ((byte*)pDat + 479892);
+            ptr = ((byte*)pDat + 479892);
 
-                i = 0;
-                if (0 < baStr.Length)
-                {
-                    do
-                    {
-                        *(ptr + i) = baStr[i];
-                        ++i;
-                    } while (i < baStr.Length);
-                }
-            }
+            i = 0;
+            do
+            {
+                *(ptr + i) = (i < baStr.Length) ? baStr[i] : (byte)0;
+                ++i;
+            } while (i < 33);
 
             //-------------------------------
             // 認証情報Password（要注意！）
             //-------------------------------
             propRec.GetValue(1069, ref str);
-            // Same copy rule as the ID: the new bytes overwrite the field from its start, and an
-            // empty value leaves it unchanged.
+            // Same copy rule as the ID.
             baStr = new byte[encoding.GetByteCount(str)];
             baStr = encoding.GetBytes(str);
-            if (0 < baStr.Length)
-            {
-                ptr = ((byte*)pDat + 479928);
+            ptr = ((byte*)pDat + 479928);
 
-                i = 0;
-                if (0 < baStr.Length)
-                {
-                    do
-                    {
-                        *(ptr + i) = baStr[i];
-                        ++i;
-                    } while (i < baStr.Length);
-                }
-            }
+            i = 0;
+            do
+            {
+                *(ptr + i) = (i < baStr.Length) ? baStr[i] : (byte)0;
+                ++i;
+            } while (i < 33);
 
             *(ushort*)((byte*)pDat + 479840) = SETUP_SumValue((byte*)pDat, 479840);
 

@@ -506,6 +506,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     return MakeDllRetCode(3004, 3013);
                 }
             }
+            else
+            {
+                return MakeDllRetCode(3004, 3013);
+            }
 
             // メジャー部を数値化
             var major = windows[0];
@@ -620,8 +624,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
 
             // This decompression only tests whether the archive opens; the instance it creates is
-            // thrown away, and GetVersion below reads m_versionUpFileName, not
-            // systemVersionUpFileName.
+            // thrown away, and GetVersion below reads systemVersionUpFileName through its own
+            // VersionUpFile.
             dllRetCode = new GZipFileControl().Decompress(systemVersionUpFileName);
             if (false == FileCtrl.IsSuccess(dllRetCode))
             {
@@ -629,6 +633,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
 
             versionSystem = string.Empty;
+            VersionUpFile systemFile = new VersionUpFile(systemVersionUpFileName);
 
             ModelRecorder[] srcModels = new ModelRecorder[]
             {
@@ -643,7 +648,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // successful read.
             for (i = 0; i < srcModels.Length; i++)
             {
-                dllRetCode = GetVersion(VersionUpFileType.System, srcModels[i], ref versionSystem);
+                dllRetCode = systemFile.GetVersion(VersionUpFileType.System, srcModels[i], ref versionSystem);
                 if (true == IsSuccess(dllRetCode))
                 {
                     serachModel = srcModels[i];
@@ -852,9 +857,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     strMajor = RemoveCharExceptForNumeric(arrSplitVer[0]);
                     arrSplitVer1 = arrSplitVer[1];
                     strMinor = arrSplitVer1;
-                    arrSplitVer2 = arrSplitVer1 + arrSplitVer[2];
+                    arrSplitVer2 = arrSplitVer1 + ((2 < arrSplitVer.Length) ? arrSplitVer[2] : null);
                     strMinor = arrSplitVer2;
-                    arrSplitVer3 = arrSplitVer2 + arrSplitVer[3];
+                    arrSplitVer3 = arrSplitVer2 + ((3 < arrSplitVer.Length) ? arrSplitVer[3] : null);
                     strMinor = arrSplitVer3;
                     if (null == arrSplitVer3)
                     {	// マイナー部が無ければ"0"を設定

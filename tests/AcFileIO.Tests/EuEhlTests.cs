@@ -117,6 +117,17 @@ namespace AcFileIO.Tests
             back.GetValue(484, 1, ref cam);
             Assert.Equal(7, cam);
 
+            // a longer name is cut at its 33-byte field, and an empty password clears the old one
+            rec.SetValue((int)StIdNm.ID_MBE_N33_PORTUSERNAME, new string('u', 40));
+            rec.SetValue((int)StIdNm.ID_MBE_N33_PORTPASSWORD, string.Empty);
+            Assert.Equal(3000, file.SaveSetupFile(rec, path));
+            back = new RecProperties();
+            Assert.Equal(3000, file.LoadSetupFile(path, back));
+            back.GetValue((int)StIdNm.ID_MBE_N33_PORTUSERNAME, ref text);
+            Assert.Equal(new string('u', 33), text);
+            back.GetValue((int)StIdNm.ID_MBE_N33_PORTPASSWORD, ref text);
+            Assert.Equal(string.Empty, text);
+
             // a new file starts zeroed at the class size
             string fresh = Path.Combine(m_dir, "fresh.dat");
             Assert.Equal(3000, file.SaveSetupFile(rec, fresh));

@@ -78,6 +78,14 @@ namespace AcFileIO.Tests
             Assert.Equal("パス", Stored.Str(loaded, 1069));
             Assert.Equal(Enumerable.Range(0, 128).Select(i => 255 - i), Enumerable.Range(0, 128).Select(i => Stored.Int(loaded, 1075, i)));
             Assert.Equal("kept", Stored.Str(loaded, 920));
+
+            // a longer ID is cut at its 33-byte field, and an empty password clears the old one
+            rec.SetValue(1068, new string('u', 40));
+            rec.SetValue(1069, string.Empty);
+            Assert.Equal(3000, new DataFileEx310Rev13().SaveSetupFile(rec, path));
+            Assert.Equal(3000, new DataFileEx310Rev13().LoadSetupFile(path, loaded));
+            Assert.Equal(new string('u', 33), Stored.Str(loaded, 1068));
+            Assert.Equal(string.Empty, Stored.Str(loaded, 1069));
         }
 
         [Fact]

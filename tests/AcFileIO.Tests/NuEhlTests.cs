@@ -101,6 +101,13 @@ namespace AcFileIO.Tests
             Assert.Equal("portユーザ", text);
             back.GetValue(1069, ref text);
             Assert.Equal("p@ss-word", text);
+
+            // a shorter password leaves nothing of the longer one it replaces
+            rec.SetValue(1069, "pw");
+            Assert.Equal(3000, dfc.SaveSetupFile(rec, path));
+            Assert.Equal(3000, dfc.LoadSetupFile(path, back));
+            back.GetValue(1069, ref text);
+            Assert.Equal("pw", text);
         }
 
         [Fact]

@@ -80,6 +80,14 @@ namespace AcFileIO.Tests
                 Assert.Equal(255 - i, Stored.Int(loaded, 1075, i));
             }
             Assert.Equal("Kept", Stored.Str(loaded, (int)SetupDataNos.DATA_NO_USER_METAL_TEXT, 0));
+
+            // a longer ID is cut at its 33-byte field, and an empty password clears the old one
+            saved.SetValue(1068, new string('u', 40));
+            saved.SetValue(1069, string.Empty);
+            Assert.Equal(3000, new DataFileNx510Rev13().SaveSetupFile(saved, path));
+            Assert.Equal(3000, new DataFileNx510Rev13().LoadSetupFile(path, loaded));
+            Assert.Equal(new string('u', 33), Stored.Str(loaded, 1068));
+            Assert.Equal(string.Empty, Stored.Str(loaded, 1069));
         }
 
         [Fact]

@@ -154,11 +154,12 @@ namespace AcFileIO.Tests
         [Fact]
         public void CanVersionUpExtendUnit_ByPackageName()
         {
-            // GetVersion reads the instance's own package, so the instance is made on it.
+            // the instance is the expansion unit's package; the version is read from the given system package
+            VersionUpFile unit = new VersionUpFile(Path.Combine(m_dir, "EXT_v1.00.img"));
             string tgz = MakeTgz(Path.Combine(m_dir, "HD300_v3.40.tgz"), new Dictionary<string, string> { { "system/hd300ver.txt", "HW\nv3.40\n" } });
-            Assert.Equal(FileCtrl.MakeDllRetCode(3000, 3000), new VersionUpFile(tgz).CanVersionUpExtendUnit(tgz));
+            Assert.Equal(FileCtrl.MakeDllRetCode(3000, 3000), unit.CanVersionUpExtendUnit(tgz));
             string old = MakeTgz(Path.Combine(m_dir, "HD300_v3.10.tgz"), new Dictionary<string, string> { { "system/hd300ver.txt", "HW\nv3.10\n" } });
-            Assert.Equal(FileCtrl.MakeDllRetCode(3006, 3031), new VersionUpFile(old).CanVersionUpExtendUnit(old));
+            Assert.Equal(FileCtrl.MakeDllRetCode(3006, 3031), unit.CanVersionUpExtendUnit(old));
 
             Assert.Equal(FileCtrl.MakeDllRetCode(3006, 3002), new VersionUpFile().CanVersionUpExtendUnit(string.Empty));
             Assert.Equal(FileCtrl.MakeDllRetCode(3006, 3019), new VersionUpFile().CanVersionUpExtendUnit(Path.Combine(m_dir, "none.tgz")));
@@ -183,6 +184,8 @@ namespace AcFileIO.Tests
             Assert.Equal(("9", "123"), (major, minor));
             file.SplitVersionMno("1.0.2.3", ref nMajor, ref nMinor);
             Assert.Equal((1, 23), (nMajor, nMinor));
+            file.SplitVersionMno("1.5", ref major, ref minor);
+            Assert.Equal(("1", "5"), (major, minor));
 
             Assert.Equal("105", VersionUpFile.RemoveCharExceptForNumeric("v1.0a5"));
             Assert.Equal(string.Empty, VersionUpFile.RemoveCharExceptForNumeric(null));
