@@ -30,9 +30,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         unsafe protected virtual ushort SETUP_SumValue(byte* dataPtr, uint uiDataSize) => 0;
 
         /// <summary>
-        /// Some names share bits: SetupSystemDisp equals SetupSystemDateNowTimeOther, and
-        /// SetupUserSetup has the same value as SetupNetworkDDNS, so testing either flag also
-        /// matches the other.
+        /// SetupSystemDisp is another name for SetupSystemDateNowTimeOther; every other section
+        /// has a bit of its own.
         /// </summary>
         public enum MergeFlags : long
         {
@@ -70,7 +69,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 | MergeFlags.SetupNetworkSNMP | MergeFlags.SetupNetworkPROXY | MergeFlags.SetupNetworkNTP,
 
             // ユーザ設定
-            SetupUserSetup = 0x00000000000000000000000000100000,
+            SetupUserSetup = 0x00000000000000000000000001000000,
 
             // シーケンス
             SetupSequence = 0x00000000000000000000000004000000,
