@@ -9,7 +9,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
     /// <summary>
     /// EHL/ADL 設定ファイルの基底クラス
     /// 読込み：ファイル読込み → ValidSetupFileBin → LoadBinNx
-    /// 保存：既存ファイルの内容（無ければ GeFileSizeNx4() バイトの 0）→ SetupVerBin → SaveBinNx → WriteBinary
+    /// 保存：既存ファイルの内容（無ければ GetFileSizeNx4() バイトの 0）→ SetupVerBin → SaveBinNx → WriteBinary
     /// CSV：ファイル読込み → ValidSetupFileBinCsv → LoadBinCsvNx
     /// </summary>
     public abstract class DataFileCtrlNuEHL : DataFileCtrl
@@ -47,7 +47,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
         /// <summary>
         /// 既存ファイルの内容に Rec の値を書き込んで保存する
-        /// 既存ファイルが無い場合は 0 で埋めた GeFileSizeNx4() バイトから作る。
+        /// 既存ファイルが無い場合は 0 で埋めた GetFileSizeNx4() バイトから作る。
         /// </summary>
         protected override unsafe int SaveBin(RecProperties propRec, string fileName)
         {
@@ -61,7 +61,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     return nRet;
                 }
             }
-            Array.Resize(ref buf, GeFileSizeNx4());
+            Array.Resize(ref buf, GetFileSizeNx4());
             fixed (byte* pBuf = buf)
             {
                 nRet = SetupVerBin(pBuf);
@@ -136,7 +136,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         protected abstract ushort GetSoftwareVersion();
 
         /// <summary>このレイアウトのファイルサイズ</summary>
-        protected abstract int GeFileSizeNx4();
+        protected abstract int GetFileSizeNx4();
 
         /// <summary>バージョン（オフセット4）とそのバイト和（オフセット6）を書き込む</summary>
         protected abstract unsafe int SetupVerBin(void* pDat);
@@ -157,11 +157,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         }
 
         /// <summary>
-        /// ファイルサイズチェック：GeFileSizeNx4() と一致すること
+        /// ファイルサイズチェック：GetFileSizeNx4() と一致すること
         /// </summary>
         protected override int CheckSizeBin(int len)
         {
-            return (GeFileSizeNx4() == len) ? OK_CODE : (int)EzException.ERR_EXCEPT_VALID_BIN_SIZE2;
+            return (GetFileSizeNx4() == len) ? OK_CODE : (int)EzException.ERR_EXCEPT_VALID_BIN_SIZE2;
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// <summary>
         /// binファイルサイズ
         /// </summary>
-        protected abstract int GeFileSizeNv();
+        protected abstract int GetFileSizeNv();
 
         #endregion
 

@@ -735,7 +735,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
         /// The full file length, 4 bytes more than the checksum span (122896). It must match
         /// CheckSizeBinAll.
         /// </summary>
-        protected override Int32 GeFileSizeNx4()
+        protected override Int32 GetFileSizeNx4()
         {
             return (122900);
         }
@@ -811,7 +811,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
 		}
 
         /// <summary>
-        /// Accepts only the exact length 122900, the same value GeFileSizeNx4 returns. Both must
+        /// Accepts only the exact length 122900, the same value GetFileSizeNx4 returns. Both must
         /// change together.
         /// </summary>
         protected virtual int CheckSizeBinAll(int len)

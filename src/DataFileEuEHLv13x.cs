@@ -339,7 +339,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             return 63741;
         }
 
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // 122944 bytes: the sum word at 122940 plus 2 more bytes.
             return 122944;

@@ -279,7 +279,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             return 63740;
         }
 
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // 123032 bytes: the sum word at 123028 plus 2 more bytes.
             return 123032;

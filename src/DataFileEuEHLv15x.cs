@@ -281,7 +281,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             return 63739;
         }
 
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // 123064 bytes: the sum word at 123060 plus 2 more bytes.
             return 123064;

@@ -236,7 +236,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// <summary>
         /// 479976 is 2 bytes past the stored checksum at 479972, which ends at 479973.
         /// </summary>
-        protected override int GeFileSizeNx4() => 479976;
+        protected override int GetFileSizeNx4() => 479976;
 
         unsafe protected override int SetupVerBin(void* pDat)
         {
@@ -516,7 +516,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// <summary>
         /// 480120 is 4 bytes past the start of the stored checksum at 480116.
         /// </summary>
-        protected override int GeFileSizeNx4() => 480120;
+        protected override int GetFileSizeNx4() => 480120;
 
         unsafe protected override int SetupVerBin(void* pDat)
         {

@@ -816,7 +816,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             return 0xf6fd;
         }
 
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // Total file size. This equals the last checksum at 479884 plus 2 bytes, plus 2
             // trailing bytes.

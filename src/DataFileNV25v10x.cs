@@ -6,7 +6,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
     /// </summary>
     public unsafe class DataFileNv25v10x : DataFileNv300
     {
-        protected override int GeFileSizeNv()
+        protected override int GetFileSizeNv()
         {
             return 103268;
         }

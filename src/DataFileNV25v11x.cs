@@ -49,7 +49,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             return (int)FileReturn.ResultCode.SetupVerSame;
         }
 
-        protected override int GeFileSizeNv()
+        protected override int GetFileSizeNv()
         {
             return 103304;
         }

@@ -299,7 +299,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             return (int)FileReturn.ResultCode.SetupVerSame;
         }
 
-        protected override int GeFileSizeNv()
+        protected override int GetFileSizeNv()
         {
             return 133836;
         }

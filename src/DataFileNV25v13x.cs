@@ -6,7 +6,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
     /// </summary>
     public unsafe class DataFileNv25v13x : DataFileNv25v12x
     {
-        protected override int GeFileSizeNv()
+        protected override int GetFileSizeNv()
         {
             return 133916;
         }

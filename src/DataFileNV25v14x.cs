@@ -32,13 +32,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // This must follow the small-block sum because the range includes it: file size 133924
             // minus 12 gives 133912 bytes, offsets 0..133911, and the result goes straight after
             // at 133912, overlapping the four bytes the previous class added.
-            wSum = SETUP_SumValue(pDat, (uint)(GeFileSizeNv() - 12));
+            wSum = SETUP_SumValue(pDat, (uint)(GetFileSizeNv() - 12));
             *(ushort*)((byte*)pDat + 133912) = Endian(wSum);
 
             return (int)FileReturn.ResultCode.SetupVerSame;
         }
 
-        protected override int GeFileSizeNv()
+        protected override int GetFileSizeNv()
         {
             return 133924;
         }

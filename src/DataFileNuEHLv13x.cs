@@ -373,7 +373,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// ファイルサイズバイナリ専用NX4
         /// </summary>
         /// <returns></returns>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // The total file length for this version is 122944. This is the 122940 checksum offset
             // plus 2 bytes for the sum, rounded up to a 4-byte boundary.

@@ -287,7 +287,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// ファイルサイズバイナリ専用NX4
         /// </summary>
         /// <returns></returns>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // 123032 = the 123028 checksum offset + 2, rounded up to a 4-byte boundary.
             return 123032;      // FCエリア＋122616

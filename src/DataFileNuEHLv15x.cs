@@ -142,7 +142,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 // The extension is only parsed when the file version is at or below the V15 value
                 // and the file is at least 123064 bytes; otherwise only the base records are
                 // returned, still with SUCCESS.
-                if (SETUP_V15_MENTE_VER >= (*((ushort*)pDat + 2)) && nFileSize >= GeFileSizeNx4())
+                if (SETUP_V15_MENTE_VER >= (*((ushort*)pDat + 2)) && nFileSize >= GetFileSizeNx4())
                 {
                     RecProperties record;                   //設定値アイテムの管理クラス
                     // Unknown model strings fall back to a common property set, so names may then
@@ -298,7 +298,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// <summary>
         /// binファイルサイズ[NU]
         /// </summary>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // Full V15 file size: the checksum at 123060 plus its 2 bytes and 2 more bytes.
             return 123064;

@@ -296,7 +296,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             *((ushort*)(((byte*)pDat) + 133828)) = Endian(checksum);
             return 0xbb8;
         }
-        protected override int GeFileSizeNv() {
+        protected override int GetFileSizeNv() {
             return 133832;
         }
         protected override int CheckSizeBin(int len) {

@@ -7,7 +7,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
         /// 80 bytes more than the previous version. This class adds no MakeBinary of its own, so
         /// those bytes keep whatever the buffer already held.
         /// </summary>
-        protected override int GeFileSizeNv() {
+        protected override int GetFileSizeNv() {
             return 133912;
         }
         protected override int CheckSizeBin(int len) {

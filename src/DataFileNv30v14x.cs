@@ -26,7 +26,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             *((ushort*)(((byte*)pDat) + 133916)) = Endian(checksum);
             return 0xbb8;
         }
-        protected override int GeFileSizeNv() {
+        protected override int GetFileSizeNv() {
             // 133912 + 4 bytes of data + 2 checksum bytes + 2 bytes left over = 133920.
             return 133920;
         }

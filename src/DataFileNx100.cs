@@ -114,9 +114,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
         }
 
         protected override int CheckSizeBin(int len) {
-            // Only the exact size from GeFileSizeNx4 passes. Unlike the Nv30 classes, no other
+            // Only the exact size from GetFileSizeNx4 passes. Unlike the Nv30 classes, no other
             // sizes are accepted.
-            return ((this.GeFileSizeNx4() != len) ? 0xbce : 0xbb8);
+            return ((this.GetFileSizeNx4() != len) ? 0xbce : 0xbb8);
         }
 
         protected unsafe abstract int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen);

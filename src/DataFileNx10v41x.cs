@@ -143,7 +143,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
         /// <summary>
         /// The version is checked before the size. CheckSizeBin compares against the runtime
-        /// class's GeFileSizeNx4.
+        /// class's GetFileSizeNx4.
         /// </summary>
         protected override unsafe int ValidSetupFileBin(byte* pFileBuf, int dwFileLen)
         {
@@ -170,7 +170,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             return 0xFCEC;
         }
 
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 0x1a4d8;
         }

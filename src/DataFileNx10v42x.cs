@@ -114,7 +114,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             return 0xFCEB;
         }
 
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 0x1a4d8;
         }

@@ -133,7 +133,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// <summary>
         /// 0x1A4E4 is 12 bytes over the v42x size of 0x1a4d8.
         /// </summary>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 0x1A4E4;
         }

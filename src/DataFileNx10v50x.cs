@@ -127,7 +127,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             return 0xFCE9;
         }
 
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 0x1A4E4;
         }

@@ -190,7 +190,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             int rc;
             // This is a virtual call, so the most derived level's size must match exactly.
-            if (GeFileSizeNx4() == len)
+            if (GetFileSizeNx4() == len)
             {
                 rc = RC.OK;
             }

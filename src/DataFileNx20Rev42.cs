@@ -187,18 +187,18 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         }
         #endregion GetSoftwareVersion
 
-        #region GeFileSizeNx4
+        #region GetFileSizeNx4
         /// <summary>
         /// Get the file size of NX format.
         /// </summary>
         /// <returns></returns>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // CheckSizeBin needs an exact match with this length, so a file of any other length
             // fails the strict header check.
             return (ConstantDataNx20V4x.NX20_V42X_FILE_SIZE);
         }
-        #endregion GeFileSizeNx4
+        #endregion GetFileSizeNx4
 
         #region SetupVerBin
         /// <summary>

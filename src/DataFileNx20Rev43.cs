@@ -216,17 +216,17 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         }
         #endregion GetSoftwareVersion
 
-        #region GeFileSizeNx4
+        #region GetFileSizeNx4
         /// <summary>
         /// Get the file size of NX format.
         /// </summary>
         /// <returns></returns>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // The strict size check needs exactly this length.
             return (ConstantDataNx20V4x.NX20_V43X_FILE_SIZE);
         }
-        #endregion GeFileSizeNx4
+        #endregion GetFileSizeNx4
 
         #region SetupVerBin
         /// <summary>

@@ -213,18 +213,18 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         }
         #endregion GetSoftwareVersion
 
-        #region GeFileSizeNx4
+        #region GetFileSizeNx4
         /// <summary>
         /// Get the file size of NX format.
         /// </summary>
         /// <returns></returns>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // This length constant carries a CSV suffix but also drives the strict size check used
             // when loading.
             return (ConstantDataNx20V4x.NX20_V50X_FILE_SIZE_CSV);
         }
-        #endregion GeFileSizeNx4
+        #endregion GetFileSizeNx4
 
         #region SetupVerBin
         /// <summary>

@@ -238,7 +238,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// 119468 bytes is the full file size for this revision. CheckSizeBinAll below accepts the
         /// same number.
         /// </summary>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 119468;
         }

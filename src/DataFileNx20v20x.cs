@@ -370,7 +370,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// <summary>
         /// 120900 bytes, which is 1432 bytes more than the previous revision's 119468.
         /// </summary>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 120900;
         }

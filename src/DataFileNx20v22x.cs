@@ -8,7 +8,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 {
     /// <summary>
     /// Adds the camera HTTP-auth flags and a table of 20 static routes to the layout of the base
-    /// class. This is the format that GetSoftwareVersion and GeFileSizeNx4 report.
+    /// class. This is the format that GetSoftwareVersion and GetFileSizeNx4 report.
     /// </summary>
     public class DataFileNx20v22x : DataFileNx20v20x
     {
@@ -430,7 +430,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             return SoftwareEnc.VER22_00_MIN; // 65266;
         }
 
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 121224;
         }

@@ -335,7 +335,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// <summary>
         /// 125324 = 121224 + 4096-byte table + 2-byte checksum + 2 bytes.
         /// </summary>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 125324;
         }

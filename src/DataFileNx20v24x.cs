@@ -189,7 +189,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// <summary>
         /// 125336 = 125324 + 8-byte block + 2-byte checksum + 2 bytes.
         /// </summary>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 125336;
         }

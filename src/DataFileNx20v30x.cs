@@ -207,7 +207,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// get bin size
         /// </summary>
         /// <returns>int</returns>
-        override protected int GeFileSizeNx4()
+        override protected int GetFileSizeNx4()
         {
             return (int)Const.FILE_BODY_SIZE_V30X_D;
         }

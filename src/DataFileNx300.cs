@@ -263,7 +263,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int ret;
             // Only the exact length for the current revision passes. Files from other revisions
             // are accepted only through CheckSizeBinAll.
-            if (GeFileSizeNx4() == len)
+            if (GetFileSizeNx4() == len)
             {
                 ret = ConstantData.ReadFileSuccess;
             }

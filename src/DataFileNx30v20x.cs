@@ -182,7 +182,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 		/// バイナリファイルのサイズを取得
 		/// </summary>
 		/// <returns>バイナリファイルのサイズ(byte)</returns>
-		protected override int GeFileSizeNx4()
+		protected override int GetFileSizeNx4()
 		{
 			// 120900 = 120896 + 2 checksum bytes + 2 more bytes, so the file is exactly 120900
 			// bytes long.

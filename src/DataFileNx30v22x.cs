@@ -316,7 +316,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 		/// バイナリファイルのサイズを取得
 		/// </summary>
 		/// <returns>バイナリファイルのサイズ(byte)</returns>
-		protected override int GeFileSizeNx4()
+		protected override int GetFileSizeNx4()
 		{
 			// 121224 = 121220 + 2 checksum bytes + 2 more bytes.
 			return 121224;

@@ -276,7 +276,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// バイナリファイルのサイズを取得
         /// </summary>
         /// <returns>バイナリファイルのサイズ(byte)</returns>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // 125324 = 125320 + 2 checksum bytes + 2 more bytes.
             return 125324;

@@ -239,9 +239,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             int result;
 
-            // The size must match the revision's GeFileSizeNx4 exactly. There is no tolerance, and
+            // The size must match the revision's GetFileSizeNx4 exactly. There is no tolerance, and
             // there is no fallback to older revisions here.
-            if (GeFileSizeNx4() == len)
+            if (GetFileSizeNx4() == len)
             {
                 result = ResultCode.C3000_NON;
             }

@@ -145,7 +145,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         }
 
         // ファイルサイズの取得
-        override protected int GeFileSizeNx4() { return 320884; }
+        override protected int GetFileSizeNx4() { return 320884; }
 
         // バイナリセットアップファイルにファイルバージョンをセット
         override unsafe protected int SetupVerBin(void* pDat)

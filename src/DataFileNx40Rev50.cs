@@ -273,7 +273,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// Nx格納ファイルサイズ【50X】
         /// </summary>
         /// <returns>データサイズ</returns>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // The Rev50 file is 471416 bytes: the checksum at 471412 plus 2 bytes, plus 2 trailing
             // bytes.

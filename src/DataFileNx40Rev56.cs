@@ -135,7 +135,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// Nx格納ファイルサイズ【56X】
         /// </summary>
         /// <returns>データサイズ</returns>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // The file size is unchanged from Rev50, so size alone cannot tell the two revisions
             // apart. Only the version word does.

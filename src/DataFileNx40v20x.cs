@@ -324,7 +324,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             return (UInt16)(0xffff - 11);
         }
 
-        protected override int GeFileSizeNx4() {
+        protected override int GetFileSizeNx4() {
             // The file ends just after the tally server sum, at 303540 + 2 bytes for the sum + 2
             // bytes of padding.
             return (303540 + 4);
@@ -380,7 +380,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
         }
 
         protected override int CheckSizeBinAll(int len) {
-            if (GeFileSizeNx4() != len) {
+            if (GetFileSizeNx4() != len) {
                 return base.CheckSizeBinAll(len);
             }
             return Error.CONFIG_STATUS_SUCCESS;

@@ -180,7 +180,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             return (UInt16)(0xffff - 12);
         }
 
-        protected override int GeFileSizeNx4() {
+        protected override int GetFileSizeNx4() {
             // The file ends after the HDD view sum: 303584 + 2 bytes for the sum + 2 bytes of
             // padding.
             return (303584 + 4);
@@ -231,7 +231,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
         }
 
         protected override int CheckSizeBinAll(int len) {
-            if (GeFileSizeNx4() != len) {
+            if (GetFileSizeNx4() != len) {
                 return base.CheckSizeBinAll(len);
             }
             return Error.CONFIG_STATUS_SUCCESS;

@@ -297,7 +297,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             return (UInt16)(0xffff - 13);
         }
 
-        protected override int GeFileSizeNx4() {
+        protected override int GetFileSizeNx4() {
             // The file ends after the camera sum: 303908 + 2 bytes for the sum + 2 bytes of
             // padding.
             return (303908 + 4);
@@ -347,7 +347,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
         }
 
         protected override int CheckSizeBinAll(int len) {
-            if (GeFileSizeNx4() != len) {
+            if (GetFileSizeNx4() != len) {
                 return base.CheckSizeBinAll(len);
             }
             return Error.CONFIG_STATUS_SUCCESS;

@@ -244,7 +244,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         }
 
         // ファイルサイズの取得
-        override protected int GeFileSizeNx4() { return 320860; }
+        override protected int GetFileSizeNx4() { return 320860; }
 
         // バイナリセットアップファイルにファイルバージョンをセット
         override unsafe protected int SetupVerBin(void* pDat)

@@ -172,7 +172,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         }
 
         // ファイルサイズの取得
-        override protected int GeFileSizeNx4() { return 320872; }
+        override protected int GetFileSizeNx4() { return 320872; }
 
         // バイナリセットアップファイルにファイルバージョンをセット
         override unsafe protected int SetupVerBin(void* pDat)

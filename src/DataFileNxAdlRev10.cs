@@ -63,7 +63,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             #endregion
 
             // Every offset from here on is a fixed byte position in a layout that is exactly
-            // 479864 bytes long (see GeFileSizeNx4). Fields are not read in file order. Multi-byte
+            // 479864 bytes long (see GetFileSizeNx4). Fields are not read in file order. Multi-byte
             // values are reinterpreted in place, so they are taken in the host's byte order.
             propRec.SetValue((int)SetupDataNos.DATA_NO_OffsetX_9M, *((byte*)pDat + 8));   // 基地局A オフセットX
 
@@ -1188,7 +1188,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// <summary>
         /// setup.dat用ファイルサイズ
         /// </summary>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             // This is 479860 for the data and first checksum region, plus 2 bytes of second
             // checksum and 2 bytes of trailing padding. CheckSizeBinAll compares against the same

@@ -224,7 +224,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         /// ファイルサイズを取得
         /// </summary>
         /// <returns>（ファイルサイズ）</returns>
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 479888;
         }

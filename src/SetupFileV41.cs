@@ -172,7 +172,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 		{
 			return 65004;
 		}
-		protected override int GeFileSizeNx4()
+		protected override int GetFileSizeNx4()
 		{
 			return 125896;
 		}

@@ -105,7 +105,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 		{
 			return 65003;
 		}
-		protected override int GeFileSizeNx4()
+		protected override int GetFileSizeNx4()
 		{
 			return 125896;
 		}

@@ -128,7 +128,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             return 65001;
         }
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 125908;
         }

@@ -103,7 +103,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             return 65000;
         }
-        protected override int GeFileSizeNx4()
+        protected override int GetFileSizeNx4()
         {
             return 125908;
         }
