@@ -16,7 +16,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nResult;
             }
 
-            var encode = Encoding.GetEncoding("utf-8");
 
             // Seven single bytes at 103304..103310.
             var val = 0;

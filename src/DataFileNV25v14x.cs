@@ -18,7 +18,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nResult;
             }
 
-            var encode = Encoding.GetEncoding("utf-8");
 
             int outVal;
             propRec.GetValue(280, out outVal);

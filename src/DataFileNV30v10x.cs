@@ -17,7 +17,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nResult;
             }
 
-            var encode = Encoding.GetEncoding("utf-8");
 
             return (int)FileReturn.ResultCode.SetupVerSame;
         }

@@ -16,7 +16,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nResult;
             }
 
-            var encode = Encoding.GetEncoding("utf-8");
 
             // These offsets run from the parent's 103256-byte length up to 103299.
             propRec.SetValue(762, *((byte*)pDat + 103256));
@@ -34,7 +33,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             } while (4 > val);
 
             val = 0;
-            // 32 bytes from 103264 to 103295, which overlap the four flag bytes at 103260..103263
+            // 32 bytes from 103264 to 103295, right after the four flag bytes at 103260..103263
             // that the loop above already read.
             pTmpCh = ((byte*)(pDat)) + 103256 + 8;
             do

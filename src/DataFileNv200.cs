@@ -132,22 +132,21 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 {
                     do
                     {
-                        uint num;
+                        uint chunkSize;
                         if (uiDataSize > 32768U)
                         {
-                            num = 32768U;
+                            chunkSize = 32768U;
                         }
                         else
                         {
-                            num = uiDataSize;
+                            chunkSize = uiDataSize;
                         }
 
-                        uint tmp = num;
                         // Each chunk checksum is already complemented; the sums are added as they
                         // are.
-                        xsums = (uint)SETUP_getCksumBad(dataPtr + offset, tmp) + xsums;
-                        uiDataSize -= tmp;
-                        offset = tmp + offset;
+                        xsums = (uint)SETUP_getCksumBad(dataPtr + offset, chunkSize) + xsums;
+                        uiDataSize -= chunkSize;
+                        offset = chunkSize + offset;
                     }
                     while (uiDataSize != 0);
                 }
@@ -166,8 +165,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         protected unsafe ushort SETUP_getCksumBad(void* data, uint nbytes)
         {
             uint sum = 0;
-            uint s2  = 0;
-            uint s3  = 0;
+            uint evenSum = 0;
+            uint oddSum = 0;
             uint idx = 0;
 
             byte* wordPtr = (byte*)data;
@@ -181,34 +180,34 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
 
             // Count of whole 16-bit words left; a final odd byte is added at the end.
-            uint woreds = (uint)(nbytes >> 1);
+            uint words = nbytes >> 1;
 
-            if (woreds >= 2)
+            if (words >= 2)
             {
-                uint werds = (uint)(woreds - 1);
+                uint loopLimit = words - 1;
 
                 // Two running sums, one for even and one for odd words, advancing two words per
                 // pass.
                 do
                 {
-                    s2 = (*(ushort*)(wordPtr + idx * 2) + s2);
-                    s3 = (*(ushort*)(wordPtr + idx * 2 + 2) + s3);
+                    evenSum = (*(ushort*)(wordPtr + idx * 2) + evenSum);
+                    oddSum = (*(ushort*)(wordPtr + idx * 2 + 2) + oddSum);
                     idx = (idx + 2);
                 }
-                while (idx < werds);
+                while (idx < loopLimit);
             }
 
             // Picks up the last word when the count of words is odd.
-            if (idx < (woreds))
+            if (idx < (words))
             {
                 sum = *(ushort*)(wordPtr + idx * 2) + sum;
             }
 
-            sum = s3 + s2 + sum;
+            sum = oddSum + evenSum + sum;
 
             if ((nbytes & 1) != 0)
             {
-                sum = *(byte*)(nbytes + wordPtr - 1) + sum;
+                sum = *(nbytes + wordPtr - 1) + sum;
             }
 
             // Two folds, since the first can carry once more; the complement is returned.

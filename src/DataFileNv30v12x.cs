@@ -23,7 +23,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             if (0xbb8 != result) {
                 return result;
             }
-            Encoding.GetEncoding("utf-8");
             i = 0;
             // Seven single-byte values, one per index, at offsets 103300 to 103306.
             do {

@@ -16,7 +16,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             if (0xbb8 != result) {
                 return result;
             }
-            Encoding.GetEncoding("utf-8");
             propRec.GetValue(280, ref value);
             ptr = ((byte*)pDat) + 133912;
             *((sbyte*)ptr) = (sbyte)value;

@@ -98,9 +98,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             // The data is summed in chunks of at most 32 KB (0x8000). For example, 70000 bytes
             // become 32768 + 32768 + 4464.
-            uint parciSkm = 0;
+            uint uiPartialSum = 0;
             uint uiStep;
-            uint pc = 0;
+            uint uiOffset = 0;
 
             // サム値計算
             if (uiDataSize != 0)
@@ -121,22 +121,22 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     uiStep = uiTmpBuf;
                     // Each chunk's result is already complemented by SETUP_getCksumBad, and these
                     // complemented partial sums are added together.
-                    parciSkm = SETUP_getCksumBad(dataPtr + pc, uiStep) + parciSkm;
+                    uiPartialSum = SETUP_getCksumBad(dataPtr + uiOffset, uiStep) + uiPartialSum;
 
                     // サイズ設定
                     uiDataSize = uiDataSize - uiStep;
-                    pc = uiStep + pc;
+                    uiOffset = uiStep + uiOffset;
 
                 } while (uiDataSize != 0);
             }
 
             // bit反転計算
-            parciSkm = (parciSkm >> 16) + (parciSkm & 0xffff);
-            parciSkm = (parciSkm >> 16) + (parciSkm);
+            uiPartialSum = (uiPartialSum >> 16) + (uiPartialSum & 0xffff);
+            uiPartialSum = (uiPartialSum >> 16) + (uiPartialSum);
 
             // The result is complemented again and cut to 16 bits. A size of 0 skips the loop and
             // returns ~0, which is 0xFFFF.
-            return ((ushort)(ReverseBits((uint)parciSkm)));
+            return ((ushort)(ReverseBits(uiPartialSum)));
         }
 
         /// <summary>
@@ -151,22 +151,22 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             // アライメント調整
             uint i;
-            byte* tmp = (byte*)data;
+            byte* wordPtr = (byte*)data;
 
             // Alignment depends on the pointer's address, not the offset. At an odd address the
             // first byte is added as a high byte and the rest are read as 16-bit words.
             if ((((int)data) & 1) != 0)                                     // データ位置が奇数か？
             {
                 result = (uint)((*(byte*)data) << 8);                      // 先頭を中途8ビットとして計算
-                tmp = ((byte*)data + 1);                               // アライメント調整
+                wordPtr = ((byte*)data + 1);                               // アライメント調整
                 nbytes = nbytes - 1;
             }
 
             // ワードサイズで先
             uint nwords = nbytes >> 1;
 
-            uint nword2 = 0;
-            uint nword3 = 0;
+            uint evenSum = 0;
+            uint oddSum = 0;
             i = 0;
 
             // The loop handles two words per pass while i < nwords - 1. With 5 words it runs i = 0
@@ -178,8 +178,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
                 do
                 {
-                    nword2 = *(((ushort*)tmp) + i) + nword2;                // 短 = 16ビット計算
-                    nword3 = *(((ushort*)tmp) + i + 1) + nword3;
+                    evenSum = *(((ushort*)wordPtr) + i) + evenSum;                // 短 = 16ビット計算
+                    oddSum = *(((ushort*)wordPtr) + i + 1) + oddSum;
 
                     i = i + 2;
 
@@ -191,16 +191,16 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 // This adds the single leftover word when nwords is odd, including nwords = 1,
                 // which skips the loop.
-                result = *(((ushort*)tmp) + i) + result;
+                result = *(((ushort*)wordPtr) + i) + result;
             }
 
-            result = nword3 + nword2 + result;      // サム計算
+            result = oddSum + evenSum + result;      // サム計算
 
             // 奇数の時の最後
             if ((nbytes & 1) != 0)
             {
                 // 位置 - バイト（-1）
-                result = *(tmp + nbytes - 1) + result;
+                result = *(wordPtr + nbytes - 1) + result;
             }
 
             // チェックサム値はbit反転されている

@@ -76,7 +76,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 // The block sum is computed here without recomputing the main sum, which is fine
                 // because nothing in 0..301911 changes in this revision.
                 byte* pTemp = (((byte*)pDat) + 320872);
-                u16Sum = SETUP_SumValue((byte*)pTemp, 8);
+                u16Sum = SETUP_SumValue(pTemp, 8);
                 *(ushort*)((byte*)pDat + 320880) = u16Sum;    //［整流］  //check sum
             }
 
@@ -152,7 +152,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             ushort fileVersion = GetSoftwareVersion();
 
-            *(ushort*)((byte*)pDat + 4) = (ushort)fileVersion;
+            *(ushort*)((byte*)pDat + 4) = fileVersion;
             *(short*)((byte*)pDat + 6) = (short)((fileVersion & 0x00ff) + (fileVersion >> 8));
 
             return AcCode.NO_ERR;

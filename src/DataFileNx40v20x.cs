@@ -188,11 +188,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             ptr = (void*)((ulong)ptr + (ulong)sizeof(UInt16));
 
             propRec.GetValue(RecProperty_e.E_REC_SETUP_TALLY_SERVER_F_tallyVEditServerIpAdr, ref temp);
-            *((Int32*)ptr) = (Int32)temp;
+            *((Int32*)ptr) = temp;
             ptr = (void*)((ulong)ptr + (ulong)sizeof(Int32));
 
             propRec.GetValue(RecProperty_e.E_REC_SETUP_TALLY_SERVER_F_tallyVEditServerPortNo, ref temp);
-            *((Int32*)ptr) = (Int32)temp;
+            *((Int32*)ptr) = temp;
             ptr = (void*)((ulong)ptr + (ulong)sizeof(Int32));
 
             // 2018/12/12 TTPJ18112202対応.
@@ -337,7 +337,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
 
             wVer = GetSoftwareVersion();
             *((UInt16*)((ulong)pDat + 4)) = wVer;
-            *((Int16*)((ulong)pDat + 6)) = (Int16)((int)(wVer & 0x00ff) + (int)(wVer >> 8));
+            *((Int16*)((ulong)pDat + 6)) = (Int16)((wVer & 0x00ff) + (wVer >> 8));
 
             return Error.CONFIG_STATUS_SUCCESS;
         }

@@ -193,7 +193,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
 
             wVer = GetSoftwareVersion();
             *((UInt16*)((ulong)pDat + 4)) = wVer;
-            *((Int16*)((ulong)pDat + 6)) = (Int16)((int)(wVer & 0x00ff) + (int)(wVer >> 8));
+            *((Int16*)((ulong)pDat + 6)) = (Int16)((wVer & 0x00ff) + (wVer >> 8));
 
             return Error.CONFIG_STATUS_SUCCESS;
         }

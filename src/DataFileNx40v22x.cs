@@ -127,7 +127,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
 
                 propPtr = ptr;
                 for ( j=0; j<4; j++ ) {
-                    *((byte*)propPtr) = (Byte)buf[ j ];
+                    *((byte*)propPtr) = buf[ j ];
                     propPtr = (void*)((ulong)propPtr + (ulong)sizeof(Byte));
                 }
                 buf = null;
@@ -137,7 +137,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
 
                 propPtr = (void*)((ulong)ptr + 4);
                 for ( j=0; j<4; j++ ) {
-                    *((byte*)propPtr) = (Byte)buf[ j ];
+                    *((byte*)propPtr) = buf[ j ];
                     propPtr = (void*)((ulong)propPtr + (ulong)sizeof(Byte));
                 }
                 buf = null;
@@ -148,7 +148,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
                 propPtr = (void*)((ulong)ptr + 8);
 
                 for ( j=0; j<4; j++ ) {
-                    *((byte*)propPtr) = (Byte)buf[ j ];
+                    *((byte*)propPtr) = buf[ j ];
                     propPtr = (void*)((ulong)propPtr + (ulong)sizeof(Byte));
                 }
                 buf = null;
@@ -310,7 +310,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
 
             wVer = GetSoftwareVersion();
             *((UInt16*)((ulong)pDat + 4)) = wVer;
-            *((Int16*)((ulong)pDat + 6)) = (Int16)((int)(wVer & 0x00ff) + (int)(wVer >> 8));
+            *((Int16*)((ulong)pDat + 6)) = (Int16)((wVer & 0x00ff) + (wVer >> 8));
 
             return Error.CONFIG_STATUS_SUCCESS;
         }

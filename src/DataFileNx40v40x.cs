@@ -59,8 +59,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     // Alarm records are 56 bytes apart; the name starts 0x34 bytes before the
                     // message id and is read as up to 49 bytes, room for 16 three-byte UTF-8
                     // characters plus a terminator.
-                    string StrEtxAlarmName = GetStringUtf8(((byte*)pDat + 320460 - 0x34 + 56 * no), 16 * 3 + 1);//default:非表示説明
-                    propRec.SetValue(RecPropPara.RP_SEC_SEXT_ALARM_S_ALARM_ARRAY_B_NAME, no, StrEtxAlarmName);//設定値:[T_O040文字] 名称
+                    string StrExtAlarmName = GetStringUtf8(((byte*)pDat + 320460 - 0x34 + 56 * no), 16 * 3 + 1);//default:非表示説明
+                    propRec.SetValue(RecPropPara.RP_SEC_SEXT_ALARM_S_ALARM_ARRAY_B_NAME, no, StrExtAlarmName);//設定値:[T_O040文字] 名称
                     // The message id is a 16-bit value at 320460 + 56 * no, for example 320516 for
                     // the second alarm.
                     propRec.SetValue(RecPropPara.RP_SEC_SEXT_ALARM_S_ALARM_ARRAY_W_MSG_ID, no, *(ushort*)((byte*)pDat + 320460 + 56 * no));//default:0 //メッセージ
@@ -203,8 +203,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
                 for (int no = 0; no < 8; no++)
                 {
-                    string StrEtxAlarmName = GetStringUtf8(((byte*)pDat + 320460 - 0x34 + 56 * no), 16 * 3 + 1);//default:非表示説明
-                    using (var tempPropName = new RecStructData("sExtAlarm.sAlarm[" + no + "].bName", StrEtxAlarmName,
+                    string StrExtAlarmName = GetStringUtf8(((byte*)pDat + 320460 - 0x34 + 56 * no), 16 * 3 + 1);//default:非表示説明
+                    using (var tempPropName = new RecStructData("sExtAlarm.sAlarm[" + no + "].bName", StrExtAlarmName,
                         RecPropCtrl.U_EVENT, RecPropCtrl.U_EVENT_EX_ALM, RecPropCtrl.U_EVENT_EX_ALM_ALM, -1, -1)) { recProp.Add(tempPropName); }//設定値:[T_O040文字] 名称
 
                     // Reads the same 16-bit message id as LoadBinNx, indexed in ushort units;
@@ -251,7 +251,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             ushort fileVersion = GetSoftwareVersion();
 
-            *(ushort*)((byte*)pDat + 4) = (ushort)fileVersion;
+            *(ushort*)((byte*)pDat + 4) = fileVersion;
             *(short*)((byte*)pDat + 6) = (short)((fileVersion & 0x00ff) + (fileVersion >> 8));
 
             return AcCode.NO_ERR;

@@ -128,7 +128,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             ushort fileVersion = GetSoftwareVersion();
 
-            *(ushort*)((byte*)pDat + 4) = (ushort)fileVersion;
+            *(ushort*)((byte*)pDat + 4) = fileVersion;
             *(short*)((byte*)pDat + 6) = (short)((fileVersion & 0x00ff) + (fileVersion >> 8));
 
             return AcCode.NO_ERR;
