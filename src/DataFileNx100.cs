@@ -24,7 +24,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
 
         protected abstract unsafe int LoadBinCsvNx(void* pDat, int nFileSize, ref List<RecStructData> recProp, string model);
         protected virtual unsafe int LoadBinNx(void* pDat, int nFileSize, RecProperties propRec) {
-            return 0xbb8;
+            return DFCRet.OK;
         }
 
         protected int ReverseBits(int nValue) {
@@ -86,7 +86,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
                 uint limit = wordCount - 1;
                 do {
                     sumEven = *((ushort*)(((int)(index * 2)) + ptr)) + sumEven;
-                    sumOdd = *((ushort*)((((byte*)(((int)(index * 2)) + ptr)) + 2))) + sumOdd;
+                    sumOdd = *((ushort*)((((int)(index * 2)) + ptr) + 2)) + sumOdd;
                     index += 2;
                 }
                 while (index < limit);
@@ -96,7 +96,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             }
             sum = (sumOdd + sumEven) + sum;
             if ((nbytes & 1) != 0) {
-                sum = ((byte*)(((int)nbytes) + ptr))[-1] + sum;
+                sum = (((int)nbytes) + ptr)[-1] + sum;
             }
             sum = (sum >> 0x10) + (sum & 0xffff);
             return (ushort)~((sum >> 0x10) + (sum & 0xffff));
@@ -116,7 +116,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
         protected override int CheckSizeBin(int len) {
             // Only the exact size from GetFileSizeNx4 passes. Unlike the Nv30 classes, no other
             // sizes are accepted.
-            return ((this.GetFileSizeNx4() != len) ? 0xbce : 0xbb8);
+            return ((this.GetFileSizeNx4() != len) ? DFCRet.ERR_FILE_SIZE : DFCRet.OK);
         }
 
         protected unsafe abstract int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen);

@@ -65,7 +65,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
             ///////////////////////////////////ここから下は手動で作る場合の処理と同じ///////////////////////////////////
             ///////////////////////////////////////バージョン記録//////////////////////////////////////////
-            System.Text.Encoding sjis = System.Text.Encoding.GetEncoding("utf-8");
             *(int*)pDat = unchecked((int)0xE77EE77E);
             // Each value is stored truncated to its low byte.
             int value = 0;
@@ -76,15 +75,15 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // Both sums are rewritten after every byte is in place. The main sum covers offset 0
             // and 0x1939d, and the TLS sum covers this block, so writing either byte later would
             // leave a sum that LoadBinNx rejects.
-            void* nV4p = (void*)((byte*)pDat + 0x1a4cc);
+            void* pTlsBlock = (void*)((byte*)pDat + 0x1a4cc);
             for (int i = 0; i < 8; i++)
             {
                 propRec.GetValue((int)SETUP_ITEM.nS_SECURE_TLS_VERSION, i, ref value);
-                *((sbyte*)nV4p + i) = (sbyte)value;
+                *((sbyte*)pTlsBlock + i) = (sbyte)value;
             }
 
             *(ushort*)((byte*)pDat + 0x193b8) = SETUP_SumValue((byte*)pDat, (uint)0x193b8);
-            *(ushort*)((byte*)pDat + 0x1a4cc + 8) = SETUP_SumValue((byte*)nV4p, (uint)8);
+            *(ushort*)((byte*)pDat + 0x1a4cc + 8) = SETUP_SumValue((byte*)pTlsBlock, (uint)8);
 
             return RC.OK;
         }
@@ -189,11 +188,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
         protected override unsafe int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
-            if (((byte*)pFileBuf)[8] != 0x13)
+            if (pFileBuf[8] != 0x13)
             {
                 return (int)RC.ERROR_CSV_NOT_BIN_FILE;
             }
-            ushort version = *(ushort*)((byte*)pFileBuf + 4);
+            ushort version = *(ushort*)(pFileBuf + 4);
             // Version and size are checked only for stamps at or above this level's. Lower stamps
             // pass here unchecked.
             if (GetSoftwareVersion() <= version)

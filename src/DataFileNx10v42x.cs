@@ -41,7 +41,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
             ///////////////////////////////////ここから下は手動で作る場合の処理と同じ///////////////////////////////////
             ///////////////////////////////////////バージョン記録//////////////////////////////////////////
-            System.Text.Encoding sjis = System.Text.Encoding.GetEncoding("utf-8");
             *(int*)pDat = unchecked((int)0xE77EE77E);
             int value = 0;
 
@@ -133,11 +132,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
         protected override unsafe int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
-            if (((byte*)pFileBuf)[8] != 0x13)
+            if (pFileBuf[8] != 0x13)
             {
                 return (int)RC.ERROR_CSV_NOT_BIN_FILE;
             }
-            ushort version = *(ushort*)((byte*)pFileBuf + 4);
+            ushort version = *(ushort*)(pFileBuf + 4);
             // Stamps below 0xFCEB skip both checks.
             if (GetSoftwareVersion() <= version)
             {

@@ -50,17 +50,16 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
             ///////////////////////////////////ここから下は手動で作る場合の処理と同じ///////////////////////////////////
             ///////////////////////////////////////バージョン記録//////////////////////////////////////////
-            System.Text.Encoding sjis = System.Text.Encoding.GetEncoding("utf-8");
             *(int*)pDat = unchecked((int)0xE77EE77E);
             int value = 0;
 
             propRec.GetValue((int)SETUP_ITEM.nSEV_NX4_OPTION_EVENT_REC_EXTEND, ref value);
             // Only the block's first byte changes. It is outside the main range ending at 0x193b7,
             // so only the block sum at 0x1A4E0 is rewritten.
-            void* nGEPV = (void*)((byte*)pDat + 0x1A4D8);
-            *(sbyte*)nGEPV = (sbyte)value;
+            void* pEventBlock = (void*)((byte*)pDat + 0x1A4D8);
+            *(sbyte*)pEventBlock = (sbyte)value;
 
-            *(ushort*)((byte*)nGEPV + 8) = SETUP_SumValue((byte*)nGEPV, (uint)8);
+            *(ushort*)((byte*)pEventBlock + 8) = SETUP_SumValue((byte*)pEventBlock, (uint)8);
 
             return RC.OK;
         }
@@ -146,11 +145,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
         protected override unsafe int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
-            if (((byte*)pFileBuf)[8] != 0x13)
+            if (pFileBuf[8] != 0x13)
             {
                 return (int)RC.ERROR_CSV_NOT_BIN_FILE;
             }
-            ushort version = *(ushort*)((byte*)pFileBuf + 4);
+            ushort version = *(ushort*)(pFileBuf + 4);
             // Stamps below 0xFCE9 skip both checks.
             if (GetSoftwareVersion() <= version)
             {

@@ -131,11 +131,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
         protected override unsafe int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
-            if (((byte*)pFileBuf)[8] != 0x13)
+            if (pFileBuf[8] != 0x13)
             {
                 return (int)RC.ERROR_CSV_NOT_BIN_FILE;
             }
-            ushort version = *(ushort*)((byte*)pFileBuf + 4);
+            ushort version = *(ushort*)(pFileBuf + 4);
             // Stamps below 0xFCE8 skip both checks.
             if (GetSoftwareVersion() <= version)
             {

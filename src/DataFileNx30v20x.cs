@@ -66,15 +66,14 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			}
 			System.Text.Encoding u8Enc = Encoding.GetEncoding("utf-8");	//UTF-8変換用
 
-			*(int*)pDat = -411113602; // 0xE7A29E7E
+			*(int*)pDat = -411113602; // 0xE77EE77E
 			int nVal = 0;
 			propRec.GetValue(1001, ref nVal);
-			void* Tp= (void*)((nint)pDat + 120856);
-			*(sbyte*)Tp = (sbyte)nVal;
+			void* pViewer= (void*)((nint)pDat + 120856);
+			*(sbyte*)pViewer = (sbyte)nVal;
 
 			string val = null;
 			propRec.GetValue(1002, ref val);
-			byte[] b64 = new byte[u8Enc.GetByteCount(val)];
 			byte[] b = u8Enc.GetBytes(val);
 			int nLoop = 0;
 			// Longer UTF-8 passwords are cut at 33 bytes, so a multi-byte character at the limit
@@ -87,7 +86,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 				nLoop++;
 			} while (nLoop < 33);
 	
-			*((ushort*)((nint)pDat +120896)) = SETUP_SumValue((byte*)Tp, 40);
+			*((ushort*)((nint)pDat +120896)) = SETUP_SumValue((byte*)pViewer, 40);
 			return 3000;
 		}
 		#endregion
@@ -139,9 +138,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 				(tmp as IDisposable)?.Dispose();
 
 				str = GetStringUtf8((byte*)((nint)pDat + 120860), 33);
-				RecStructData tmp２ = new RecStructData("sHddViewer.bPassword", str, 6010017, 6080001, 6030015, -1, -1);
-				recProp.Add(tmp２);
-				(tmp２ as IDisposable)?.Dispose();
+				RecStructData tmp2 = new RecStructData("sHddViewer.bPassword", str, 6010017, 6080001, 6030015, -1, -1);
+				recProp.Add(tmp2);
+				(tmp2 as IDisposable)?.Dispose();
 			}
 			return 3000;
 		}

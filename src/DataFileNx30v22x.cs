@@ -118,7 +118,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			System.Text.Encoding u8Enc = Encoding.GetEncoding("utf-8");	//UTF-8変換用
 			int nLoop = 0;
 
-			*(int*)pDat = -411113602; // 0xE7A29E7E
+			*(int*)pDat = -411113602; // 0xE77EE77E
 			void* p = (void*)((nint)pDat + 421);
 			do
 			{
@@ -145,7 +145,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 				void* p2 = (void*)((nint)p + 0);
 				do
 				{
-					*(byte*)p2 = (byte)ip[b];
+					*(byte*)p2 = ip[b];
 					b++;
 					p2 = (void*)((nint)p2 + 1);
 				} while (b < 4);
@@ -156,7 +156,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 				p2 = (void*)((nint)p + 4);
 				do
 				{
-					*(byte*)p2 = (byte)ip[b];
+					*(byte*)p2 = ip[b];
 					b++;
 					p2 = (void*)((nint)p2 + 1);
 				} while (b < 4);
@@ -167,7 +167,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 				p2 = (void*)((nint)p + 8);
 				do
 				{
-					*(byte*)p2 = (byte)ip[b];
+					*(byte*)p2 = ip[b];
 					b++;
 					p2 = (void*)((nint)p2 + 1);
 				} while (b < 4);
@@ -177,7 +177,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
 			*((ushort*)((nint)pDat + 121220)) = SETUP_SumValue((byte*)((nint)pDat + 120900), (ushort)320);
 
-			*((ushort*)((nint)pDat + 119448)) = SETUP_SumValue((byte*)pDat, (ushort)119448);
+			*((ushort*)((nint)pDat + 119448)) = SETUP_SumValue((byte*)pDat, 119448);
 
 			return 3000;
 		}

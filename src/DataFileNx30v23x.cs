@@ -106,7 +106,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
             System.Text.Encoding u8Enc = System.Text.Encoding.GetEncoding("utf-8");
 
-            *(int*)pDat = -411113602; // 0xE7A29E7E
+            *(int*)pDat = -411113602; // 0xE77EE77E
             int nLoop = 0;
             void* p = (void*)((nint)pDat + 114716 + 75);
             do

@@ -62,8 +62,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			int iVal = 0;
 			byte* pbDat;
 
-			// encSJ is never read here.
-			Encoding encSJ = Encoding.GetEncoding("utf-8");
 			*(int*)pDat = -411113602;
 
 			propRec.GetValue(1028, ref iVal);
@@ -93,7 +91,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			}
 
 			String data = null;
-			ushort CalSum, WkSum;
+			ushort FileSum, WkSum;
 			int i;
 			byte* pbDT;
 			RecStructData recData;
@@ -108,10 +106,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 				data = null;
 
 				WkSum = SETUP_SumValue((byte*)pDat + 125884, 8);
-				CalSum = *(ushort*)((byte*)pDat + 125892);
-				if (WkSum != CalSum)
+				FileSum = *(ushort*)((byte*)pDat + 125892);
+				if (WkSum != FileSum)
 				{
-					AppLog.WriteOld(String.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 396, WkSum, CalSum));
+					AppLog.WriteOld(String.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 396, WkSum, FileSum));
 					return 3023;
 				}
 

@@ -37,8 +37,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 				return iRetCode;
 			}
 
-			// encSJ is never read here.
-			Encoding encSJ = Encoding.GetEncoding("utf-8");
 			*(int*)pDat = -411113602;
 
 			int iVal = 0;

@@ -48,8 +48,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 				return iRetCode;
 			}
 
-			// encSJ is never read here.
-			Encoding encSJ = Encoding.GetEncoding("utf-8");
 			*(int*)pDat = -411113602;
 
 			int iVal = 0;
@@ -59,7 +57,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			byte* pbDat = (byte*)pDat + 125896;
 			*((sbyte*)pbDat) = (sbyte)iVal;
 
-			*(ushort*)((byte*)pDat + 125904) = SETUP_SumValue(pbDat, 8);	// (8) 8
+			*(ushort*)((byte*)pDat + 125904) = SETUP_SumValue(pbDat, 8);
 
 			return 3000;
 		}
@@ -74,7 +72,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			}
 
 			String data = null;
-			ushort WkSum, CalSum;
+			ushort WkSum, FileSum;
 
 			// "<= 65002" covers V43 and every newer version. The new block is checked again here
 			// because this export path does not go through LoadBinNx.
@@ -85,10 +83,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 				data = null;
 
 				WkSum = SETUP_SumValue((byte*)pDat + 125896, 8);
-				CalSum = *(ushort*)((byte*)pDat + 125904);
-				if (WkSum != CalSum)
+				FileSum = *(ushort*)((byte*)pDat + 125904);
+				if (WkSum != FileSum)
 				{
-					AppLog.WriteOld(String.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 362, WkSum, CalSum));
+					AppLog.WriteOld(String.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 362, WkSum, FileSum));
 					return 3023;
 				}
 				if (0 != propFile.GetString(1031, *((byte*)pDat + 125896), ref data))
