@@ -53,10 +53,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             // Both text fields are read as UTF-8 with a limit of 33 bytes; the two field starts
             // are 36 bytes apart (479892 and 479928).
-            strVal = GetStringUtf8((byte*)((byte*)(pDat) + 479892), 33);
+            strVal = GetStringUtf8((byte*)(pDat) + 479892, 33);
             propRec.SetValue(1068, strVal);
 
-            strVal = GetStringUtf8((byte*)((byte*)(pDat) + 479928), 33);
+            strVal = GetStringUtf8((byte*)(pDat) + 479928, 33);
             propRec.SetValue(1069, strVal);
 
             return DFCRet.OK;
@@ -103,7 +103,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pPtr = ((byte*)(pDat) + 479892);
             do
             {
-                *((byte*)((pPtr) + ii)) = (ii < abStr.Length) ? abStr[ii] : (byte)0;
+                *(pPtr + ii) = (ii < abStr.Length) ? abStr[ii] : (byte)0;
                 ii += 1;
             } while (ii < 33);
 
@@ -114,7 +114,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pPtr = ((byte*)(pDat) + 479928);
             do
             {
-                *((byte*)((pPtr) + ii)) = (ii < abStr.Length) ? abStr[ii] : (byte)0;
+                *(pPtr + ii) = (ii < abStr.Length) ? abStr[ii] : (byte)0;
                 ii += 1;
             } while (ii < 33);
 
@@ -191,12 +191,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
                 recProp.Add(new RecStructData("sPortAuth.bEapMethod", strVal, 6010009, 6040410, 6040411, -1, -1, -1));
 
-                strVal = GetStringUtf8((byte*)((byte*)(pDat) + 479892), 33);
+                strVal = GetStringUtf8((byte*)(pDat) + 479892, 33);
                 // The two text entries are built with seven arguments instead of eight, unlike the
                 // byte-valued entries above.
                 recProp.Add(new RecStructData("sPortAuth.bUserName", strVal, 6010009, 6040410, 6000254, -1, -1));
 
-                strVal = GetStringUtf8((byte*)((byte*)(pDat) + 479928), 33);
+                strVal = GetStringUtf8((byte*)(pDat) + 479928, 33);
                 recProp.Add(new RecStructData("sPortAuth.bPassword", strVal, 6010009, 6040410, 6000255, -1, -1));
             }
 
@@ -392,7 +392,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             do
             { 
                 propRec.GetValue(1075, ii, ref nVal32);
-                *((byte*)((byte*)(pDat) + 479988 + ii)) = (byte)nVal32;
+                *((byte*)(pDat) + 479988 + ii) = (byte)nVal32;
 
                 ii += 1;
             } while (ii < 128);

@@ -37,7 +37,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 AppLog.WriteOld(
                     string.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 78, uwSum, uwFile));
-                return 3023;
+                return ERR_FILE_CHANGE;
             }
 
             // Second checksum covers the 16 bytes at 479844..479859, with its sum at 479860.
@@ -46,7 +46,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 AppLog.WriteOld(
                     string.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 90, uwSum, uwFile));
-                return 3023;
+                return ERR_FILE_CHANGE;
             }
 
             // Third checksum covers the 20 bytes at 479864..479883, with its sum at 479884.
@@ -55,7 +55,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 AppLog.WriteOld(
                     string.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 100, uwSum, uwFile));
-                return 3023;
+                return ERR_FILE_CHANGE;
             }
 
             // Header fields start at offset 8. Offsets 4..7 hold the version stamp and its byte
@@ -109,25 +109,25 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDst = (byte*)pDat + 86;
             for (int c = 0; c < 192; c++, pbyDst += 392)
             {
-                propRec.SetValue(484, (int)c, *((byte*)pbyDst - 1));
-                propRec.SetValue(485, (int)c, *((byte*)pbyDst + 0));
-                propRec.SetValue(486, (int)c, *((byte*)pbyDst + 1));
-                propRec.SetValue(487, (int)c, (str = GetStringUtf8((byte*)pbyDst + 2, 33)));
-                propRec.SetValue(886, (int)c, *((byte*)pbyDst + 35));
-                propRec.SetValue(488, (int)c, *((ushort*)((byte*)pbyDst + 36)));
-                propRec.SetValue(489, (int)c, (str = GetStringUtf8((byte*)pbyDst + 38, 256)));
+                propRec.SetValue(484, c, *(pbyDst - 1));
+                propRec.SetValue(485, c, *(pbyDst + 0));
+                propRec.SetValue(486, c, *(pbyDst + 1));
+                propRec.SetValue(487, c, (str = GetStringUtf8(pbyDst + 2, 33)));
+                propRec.SetValue(886, c, *(pbyDst + 35));
+                propRec.SetValue(488, c, *((ushort*)(pbyDst + 36)));
+                propRec.SetValue(489, c, (str = GetStringUtf8(pbyDst + 38, 256)));
                 // A new array is made for each record so propRec never shares one buffer across
                 // records.
-                byte[] auwVector = new byte[6];
-                for (int i = 0; i < auwVector.GetLength(0); i++)
+                byte[] abyPattern = new byte[6];
+                for (int i = 0; i < abyPattern.GetLength(0); i++)
                 {
-                    auwVector[i] = *((byte*)pbyDst + 294 + i);
+                    abyPattern[i] = *(pbyDst + 294 + i);
                 }
-                propRec.SetValue(490, (int)c, auwVector);
-                propRec.SetValue(491, (int)c, *((ushort*)((byte*)pbyDst + 300)));
-                propRec.SetValue(492, (int)c, (str = GetStringUtf8((byte*)pbyDst + 302, 33)));
-                propRec.SetValue(1003, (int)c, *((byte*)pbyDst + 335));
-                propRec.SetValue(493, (int)c, (str = GetStringUtf8((byte*)pbyDst + 338, 33)));
+                propRec.SetValue(490, c, abyPattern);
+                propRec.SetValue(491, c, *((ushort*)(pbyDst + 300)));
+                propRec.SetValue(492, c, (str = GetStringUtf8(pbyDst + 302, 33)));
+                propRec.SetValue(1003, c, *(pbyDst + 335));
+                propRec.SetValue(493, c, (str = GetStringUtf8(pbyDst + 338, 33)));
             }
 
             for (int i = 0; i < 128; i++)
@@ -139,50 +139,50 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDst = (byte*)pDat + 75477;
             for (int c = 0; c < 128; c++, pbyDst += 4)
             {
-                propRec.SetValue(888, c, *((byte*)pbyDst - 1));
-                propRec.SetValue(889, c, *((byte*)pbyDst + 0));
+                propRec.SetValue(888, c, *(pbyDst - 1));
+                propRec.SetValue(889, c, *(pbyDst + 0));
             }
             pbyDst = (byte*)pDat + 75992;
             // Two 52-byte blocks whose first byte sits 4 before the base, at 75988. As in the
             // header, the ushort fields are read out of address order.
             for (int c = 0; c < 2; c++, pbyDst += 52)
             {
-                propRec.SetValue(890, (int)c, *((byte*)pbyDst - 4));
-                propRec.SetValue(891, (int)c, *((ushort*)((byte*)pbyDst + 0)));
-                propRec.SetValue(892, (int)c, *((ushort*)((byte*)pbyDst + 8)));
-                propRec.SetValue(893, (int)c, *((ushort*)((byte*)pbyDst + 10)));
-                propRec.SetValue(894, (int)c, *((ushort*)((byte*)pbyDst + 4)));
-                propRec.SetValue(895, (int)c, *((ushort*)((byte*)pbyDst + 6)));
-                propRec.SetValue(896, (int)c, *((ushort*)((byte*)pbyDst + 2)));
-                propRec.SetValue(897, (int)c, *((ushort*)((byte*)pbyDst + 12)));
-                propRec.SetValue(898, (int)c, *((ushort*)((byte*)pbyDst + 20)));
-                propRec.SetValue(899, (int)c, *((ushort*)((byte*)pbyDst + 22)));
-                propRec.SetValue(900, (int)c, *((ushort*)((byte*)pbyDst + 16)));
-                propRec.SetValue(901, (int)c, *((ushort*)((byte*)pbyDst + 18)));
-                propRec.SetValue(902, (int)c, *((ushort*)((byte*)pbyDst + 14)));
-                propRec.SetValue(903, (int)c, *((ushort*)((byte*)pbyDst + 24)));
-                propRec.SetValue(904, (int)c, *((ushort*)((byte*)pbyDst + 26)));
-                propRec.SetValue(905, (int)c, *((ushort*)((byte*)pbyDst + 28)));
-                propRec.SetValue(906, (int)c, *((ushort*)((byte*)pbyDst + 30)));
-                propRec.SetValue(907, (int)c, *((ushort*)((byte*)pbyDst + 32)));
-                propRec.SetValue(908, (int)c, *((ushort*)((byte*)pbyDst + 34)));
-                propRec.SetValue(909, (int)c, *((ushort*)((byte*)pbyDst + 36)));
-                propRec.SetValue(910, (int)c, *((ushort*)((byte*)pbyDst + 38)));
-                propRec.SetValue(911, (int)c, *((ushort*)((byte*)pbyDst + 40)));
-                propRec.SetValue(912, (int)c, *((ushort*)((byte*)pbyDst + 42)));
-                propRec.SetValue(913, (int)c, *((ushort*)((byte*)pbyDst + 44)));
-                propRec.SetValue(914, (int)c, *((ushort*)((byte*)pbyDst + 46)));
+                propRec.SetValue(890, c, *(pbyDst - 4));
+                propRec.SetValue(891, c, *((ushort*)(pbyDst + 0)));
+                propRec.SetValue(892, c, *((ushort*)(pbyDst + 8)));
+                propRec.SetValue(893, c, *((ushort*)(pbyDst + 10)));
+                propRec.SetValue(894, c, *((ushort*)(pbyDst + 4)));
+                propRec.SetValue(895, c, *((ushort*)(pbyDst + 6)));
+                propRec.SetValue(896, c, *((ushort*)(pbyDst + 2)));
+                propRec.SetValue(897, c, *((ushort*)(pbyDst + 12)));
+                propRec.SetValue(898, c, *((ushort*)(pbyDst + 20)));
+                propRec.SetValue(899, c, *((ushort*)(pbyDst + 22)));
+                propRec.SetValue(900, c, *((ushort*)(pbyDst + 16)));
+                propRec.SetValue(901, c, *((ushort*)(pbyDst + 18)));
+                propRec.SetValue(902, c, *((ushort*)(pbyDst + 14)));
+                propRec.SetValue(903, c, *((ushort*)(pbyDst + 24)));
+                propRec.SetValue(904, c, *((ushort*)(pbyDst + 26)));
+                propRec.SetValue(905, c, *((ushort*)(pbyDst + 28)));
+                propRec.SetValue(906, c, *((ushort*)(pbyDst + 30)));
+                propRec.SetValue(907, c, *((ushort*)(pbyDst + 32)));
+                propRec.SetValue(908, c, *((ushort*)(pbyDst + 34)));
+                propRec.SetValue(909, c, *((ushort*)(pbyDst + 36)));
+                propRec.SetValue(910, c, *((ushort*)(pbyDst + 38)));
+                propRec.SetValue(911, c, *((ushort*)(pbyDst + 40)));
+                propRec.SetValue(912, c, *((ushort*)(pbyDst + 42)));
+                propRec.SetValue(913, c, *((ushort*)(pbyDst + 44)));
+                propRec.SetValue(914, c, *((ushort*)(pbyDst + 46)));
             }
             // 128 entries of 8 bytes. Offset +1 is an unaligned ushort, which x86 .NET reads
             // without fault.
             pbyDst = (byte*)pDat + 76093;
             for (int c = 0; c < 128; c++, pbyDst += 8)
             {
-                propRec.SetValue(915, c, *((byte*)pbyDst - 1));
-                propRec.SetValue(916, c, *((byte*)pbyDst + 0));
-                propRec.SetValue(917, c, *((ushort*)((byte*)pbyDst + 1)));
-                propRec.SetValue(918, c, *((byte*)pbyDst + 3));
-                propRec.SetValue(919, c, *((byte*)pbyDst + 4));
+                propRec.SetValue(915, c, *(pbyDst - 1));
+                propRec.SetValue(916, c, *(pbyDst + 0));
+                propRec.SetValue(917, c, *((ushort*)(pbyDst + 1)));
+                propRec.SetValue(918, c, *(pbyDst + 3));
+                propRec.SetValue(919, c, *(pbyDst + 4));
             }
             propRec.SetValue(920, (str = GetStringUtf8((byte*)pDat + 77116, 33)));
             for (int i = 0; i < 7; i++)
@@ -192,15 +192,15 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDst = (byte*)pDat + 77177;
             for (int c = 0; c < 6; c++, pbyDst += 16)
             {
-                propRec.SetValue(921, c, *((byte*)pbyDst - 1));
-                propRec.SetValue(922, c, *((byte*)pbyDst + 0));
-                propRec.SetValue(496, c, *((byte*)pbyDst + 1));
-                propRec.SetValue(497, c, *((byte*)pbyDst + 2));
-                propRec.SetValue(498, c, *((byte*)pbyDst + 3));
-                propRec.SetValue(499, c, *((byte*)pbyDst + 7));
-                propRec.SetValue(500, c, *((byte*)pbyDst + 8));
-                propRec.SetValue(501, c, *((byte*)pbyDst + 11));
-                propRec.SetValue(502, c, *((byte*)pbyDst + 12));
+                propRec.SetValue(921, c, *(pbyDst - 1));
+                propRec.SetValue(922, c, *(pbyDst + 0));
+                propRec.SetValue(496, c, *(pbyDst + 1));
+                propRec.SetValue(497, c, *(pbyDst + 2));
+                propRec.SetValue(498, c, *(pbyDst + 3));
+                propRec.SetValue(499, c, *(pbyDst + 7));
+                propRec.SetValue(500, c, *(pbyDst + 8));
+                propRec.SetValue(501, c, *(pbyDst + 11));
+                propRec.SetValue(502, c, *(pbyDst + 12));
             }
             // 16 blocks of 204 bytes. Each block starts with 7 bytes at base-8, and at base+5 it
             // holds 2×6 sub-records of 16 bytes each. Example: block 0 sub-records occupy
@@ -212,24 +212,24 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 {
                     propRec.SetValue(503, ds, j, (int)(*(pbyDst - 8 + j)));
                 }
-                propRec.SetValue(504, ds, *((byte*)pbyDst));
-                propRec.SetValue(505, ds, *((byte*)pbyDst + 1));
-                pbyDstC = (byte*)pbyDst + 5;
+                propRec.SetValue(504, ds, *pbyDst);
+                propRec.SetValue(505, ds, *(pbyDst + 1));
+                pbyDstC = pbyDst + 5;
                 // The sub-record pointer runs continuously across both bya passes, so 12
                 // consecutive 16-byte entries are read, not two separate runs of 6.
                 for (int bya = 0; bya < 2; bya++)
                 {
                     for (int j = 0; j < 6; j++, pbyDstC += 16)
                     {
-                        propRec.SetValue(923, ds, bya, j, *((byte*)pbyDstC - 1));
-                        propRec.SetValue(924, ds, bya, j, *((byte*)pbyDstC + 0));
-                        propRec.SetValue(506, ds, bya, j, *((byte*)pbyDstC + 1));
-                        propRec.SetValue(507, ds, bya, j, *((byte*)pbyDstC + 2));
-                        propRec.SetValue(508, ds, bya, j, *((byte*)pbyDstC + 3));
-                        propRec.SetValue(509, ds, bya, j, *((byte*)pbyDstC + 7));
-                        propRec.SetValue(510, ds, bya, j, *((byte*)pbyDstC + 8));
-                        propRec.SetValue(511, ds, bya, j, *((byte*)pbyDstC + 11));
-                        propRec.SetValue(512, ds, bya, j, *((byte*)pbyDstC + 12));
+                        propRec.SetValue(923, ds, bya, j, *(pbyDstC - 1));
+                        propRec.SetValue(924, ds, bya, j, *(pbyDstC + 0));
+                        propRec.SetValue(506, ds, bya, j, *(pbyDstC + 1));
+                        propRec.SetValue(507, ds, bya, j, *(pbyDstC + 2));
+                        propRec.SetValue(508, ds, bya, j, *(pbyDstC + 3));
+                        propRec.SetValue(509, ds, bya, j, *(pbyDstC + 7));
+                        propRec.SetValue(510, ds, bya, j, *(pbyDstC + 8));
+                        propRec.SetValue(511, ds, bya, j, *(pbyDstC + 11));
+                        propRec.SetValue(512, ds, bya, j, *(pbyDstC + 12));
                     }
                 }
             }
@@ -240,16 +240,16 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDst = (byte*)pDat + 80542;
             for (int c = 0; c < 128; c++, pbyDst += 12)
             {
-                propRec.SetValue(1015, c, *((ushort*)((byte*)pbyDst - 2)));
+                propRec.SetValue(1015, c, *((ushort*)(pbyDst - 2)));
 
-                propRec.SetValue(523, c, *((byte*)pbyDst));
-                propRec.SetValue(524, c, *((byte*)pbyDst + 1));
-                propRec.SetValue(525, c, *((byte*)pbyDst + 2));
-                propRec.SetValue(526, c, *((byte*)pbyDst + 3));
-                propRec.SetValue(527, c, *((byte*)pbyDst + 4));
-                propRec.SetValue(528, c, *((byte*)pbyDst + 5));
-                propRec.SetValue(926, c, *((ushort*)((byte*)pbyDst + 6)));
-                propRec.SetValue(927, c, *((ushort*)((byte*)pbyDst + 8)));
+                propRec.SetValue(523, c, *pbyDst);
+                propRec.SetValue(524, c, *(pbyDst + 1));
+                propRec.SetValue(525, c, *(pbyDst + 2));
+                propRec.SetValue(526, c, *(pbyDst + 3));
+                propRec.SetValue(527, c, *(pbyDst + 4));
+                propRec.SetValue(528, c, *(pbyDst + 5));
+                propRec.SetValue(926, c, *((ushort*)(pbyDst + 6)));
+                propRec.SetValue(927, c, *((ushort*)(pbyDst + 8)));
             }
             for (int i = 0; i < 128; i++)
             {
@@ -273,13 +273,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // at 82220+127×568=154356 and ends at 154923, just before setting 541 at 154924.
             for (int c = 0; c < 128; c++, pbyDst += 568)
             {
-                propRec.SetValue(537, c, *((byte*)pbyDst - 1));
-                propRec.SetValue(538, c, *((byte*)pbyDst + 0));
-                pbySrc = (byte*)pbyDst + 57;
+                propRec.SetValue(537, c, *(pbyDst - 1));
+                propRec.SetValue(538, c, *(pbyDst + 0));
+                pbySrc = pbyDst + 57;
                 for (int bya = 0; bya < 128; bya++, pbySrc += 4)
                 {
-                    propRec.SetValue(539, c, bya, *((byte*)pbySrc - 2));
-                    propRec.SetValue(540, c, bya, *((ushort*)((byte*)pbySrc + 0)));
+                    propRec.SetValue(539, c, bya, *(pbySrc - 2));
+                    propRec.SetValue(540, c, bya, *((ushort*)(pbySrc + 0)));
                 }
             }
             propRec.SetValue(541, *((byte*)pDat + 154924));
@@ -288,13 +288,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // Same 568-byte record shape as the previous table, 72708 bytes further on.
             for (int c = 0; c < 128; c++, pbyDst += 568)
             {
-                propRec.SetValue(544, c, *((byte*)pbyDst - 1));
-                propRec.SetValue(545, c, *((byte*)pbyDst + 0));
-                pbySrc = (byte*)pbyDst + 57;
+                propRec.SetValue(544, c, *(pbyDst - 1));
+                propRec.SetValue(545, c, *(pbyDst + 0));
+                pbySrc = pbyDst + 57;
                 for (int bya = 0; bya < 128; bya++, pbySrc += 4)
                 {
-                    propRec.SetValue(546, c, bya, *((byte*)pbySrc - 2));
-                    propRec.SetValue(547, c, bya, *((ushort*)((byte*)pbySrc + 0)));
+                    propRec.SetValue(546, c, bya, *(pbySrc - 2));
+                    propRec.SetValue(547, c, bya, *((ushort*)(pbySrc + 0)));
                 }
             }
             propRec.SetValue(548, *((byte*)pDat + 227632));
@@ -304,13 +304,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // inside these records.
             for (int c = 0; c < 128; c++, pbyDst += 568)
             {
-                propRec.SetValue(551, c, *((byte*)pbyDst - 1));
-                propRec.SetValue(552, c, *((byte*)pbyDst + 0));
-                pbySrc = (byte*)pbyDst + 57;
+                propRec.SetValue(551, c, *(pbyDst - 1));
+                propRec.SetValue(552, c, *(pbyDst + 0));
+                pbySrc = pbyDst + 57;
                 for (int bya = 0; bya < 128; bya++, pbySrc += 4)
                 {
-                    propRec.SetValue(553, c, bya, *((byte*)pbySrc - 2));
-                    propRec.SetValue(554, c, bya, *((ushort*)((byte*)pbySrc + 0)));
+                    propRec.SetValue(553, c, bya, *(pbySrc - 2));
+                    propRec.SetValue(554, c, bya, *((ushort*)(pbySrc + 0)));
                 }
             }
             propRec.SetValue(555, *((byte*)pDat + 300340));
@@ -321,11 +321,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // following bytes. These offsets have to be kept as they are.
             for (int c = 0; c < 4; c++, pbyDst += 4)
             {
-                propRec.SetValue(559, c, *((byte*)pbyDst - 1));
-                propRec.SetValue(560, c, *((byte*)pbyDst + 0));
-                propRec.SetValue(931, c, *((byte*)pbyDst + 1));
-                propRec.SetValue(932, c, *((byte*)pbyDst + 15));
-                propRec.SetValue(933, c, *((byte*)pbyDst + 16));
+                propRec.SetValue(559, c, *(pbyDst - 1));
+                propRec.SetValue(560, c, *(pbyDst + 0));
+                propRec.SetValue(931, c, *(pbyDst + 1));
+                propRec.SetValue(932, c, *(pbyDst + 15));
+                propRec.SetValue(933, c, *(pbyDst + 16));
             }
             propRec.SetValue(563, *((byte*)pDat + 300376));
             propRec.SetValue(564, *((byte*)pDat + 300377));
@@ -345,9 +345,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // 30 entries of 4 bytes starting at 300656.
             for (int c = 0; c < 30; c++, pbyDst += 4)
             {
-                propRec.SetValue(940, c, *((byte*)pbyDst - 1));
-                propRec.SetValue(941, c, *((byte*)pbyDst + 0));
-                propRec.SetValue(942, c, *((byte*)pbyDst + 1));
+                propRec.SetValue(940, c, *(pbyDst - 1));
+                propRec.SetValue(941, c, *(pbyDst + 0));
+                propRec.SetValue(942, c, *(pbyDst + 1));
             }
             propRec.SetValue(943, *((byte*)pDat + 301812));
             propRec.SetValue(567, *((byte*)pDat + 301813));
@@ -355,7 +355,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // 128 strings of up to 49 bytes, each in a 52-byte slot.
             for (int c = 0; c < 128; c++, pbyDst += 52)
             {
-                propRec.SetValue(568, c, (str = GetStringUtf8((byte*)pbyDst + 0, 49)));
+                propRec.SetValue(568, c, (str = GetStringUtf8(pbyDst + 0, 49)));
             }
             propRec.SetValue(944, *((byte*)pDat + 308472));
             propRec.SetValue(945, *((byte*)pDat + 308473));
@@ -392,7 +392,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDst = (byte*)pDat + 308920;
             for (int c = 0; c < 8; c++, pbyDst += 52)
             {
-                propRec.SetValue(958, c, (str = GetStringUtf8((byte*)pbyDst + 0, 49)));
+                propRec.SetValue(958, c, (str = GetStringUtf8(pbyDst + 0, 49)));
             }
             propRec.SetValue(959, *((byte*)pDat + 309336));
             propRec.SetValue(960, *((byte*)pDat + 309337));
@@ -405,7 +405,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             propRec.SetValue(591, *((ushort*)((byte*)pDat + 309358)));
             // These three arrays are reused across the bya loop. Each SetValue receives the same
             // array instances, refilled on every pass.
-            byte[] auAry = new byte[4], auAsc = new byte[4], auDes = new byte[4];
+            byte[] abyMgClass = new byte[4], abyCmCod = new byte[4], abyCmType = new byte[4];
             pbyDst = (byte*)pDat + 309376;
             // Three 16-byte entries. Each holds three 4-byte arrays before the base, at -12, -8
             // and -4, followed by a flag byte and a value byte.
@@ -413,28 +413,28 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    auAry[i] = *((byte*)pbyDst - 12 + i);
-                    auAsc[i] = *((byte*)pbyDst - 8 + i);
-                    auDes[i] = *((byte*)pbyDst - 4 + i);
+                    abyMgClass[i] = *(pbyDst - 12 + i);
+                    abyCmCod[i] = *(pbyDst - 8 + i);
+                    abyCmType[i] = *(pbyDst - 4 + i);
                 }
-                propRec.SetValue(592, bya, auAry);
-                propRec.SetValue(593, bya, auAsc);
-                propRec.SetValue(594, bya, auDes);
-                propRec.SetValue(595, bya, (*((byte*)pbyDst + 0) == 1) ? true : false);
-                propRec.SetValue(964, bya, *((byte*)pbyDst + 1));
+                propRec.SetValue(592, bya, abyMgClass);
+                propRec.SetValue(593, bya, abyCmCod);
+                propRec.SetValue(594, bya, abyCmType);
+                propRec.SetValue(595, bya, (*(pbyDst + 0) == 1) ? true : false);
+                propRec.SetValue(964, bya, *(pbyDst + 1));
             }
             propRec.SetValue(965, *((byte*)pDat + 309412));
             propRec.SetValue(596, (*((byte*)pDat + 309413) == 1) ? true : false);
             propRec.SetValue(597, *((byte*)pDat + 309414));
             // Two 64-byte arrays stored back to back: 598 at 309416 and 599 at 309480.
-            byte[] abyMcast = new byte[64], abyUccast = new byte[64];
+            byte[] abyOffset = new byte[64], abyOffsetX = new byte[64];
             for (int i = 0; i < 64; i++)
             {
-                abyMcast[i] = *((byte*)pDat + 309480 - 64 + i);
-                abyUccast[i] = *((byte*)pDat + 309480 + i);
+                abyOffset[i] = *((byte*)pDat + 309480 - 64 + i);
+                abyOffsetX[i] = *((byte*)pDat + 309480 + i);
             }
-            propRec.SetValue(598, abyMcast);
-            propRec.SetValue(599, abyUccast);
+            propRec.SetValue(598, abyOffset);
+            propRec.SetValue(599, abyOffsetX);
             propRec.SetValue(600, *((byte*)pDat + 309544));
             propRec.SetValue(601, (str = GetStringUtf8((byte*)pDat + 309548, 64)));
             propRec.SetValue(602, (str = GetStringUtf8((byte*)pDat + 309612, 64)));
@@ -471,16 +471,16 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // it.
             for (int c = 0; c < 4; c++, pbyDst += 260)
             {
-                propRec.SetValue(627, c, (str = GetStringUtf8((byte*)pbyDst - 256, 256)));
-                propRec.SetValue(628, c, *((byte*)pbyDst + 0));
-                propRec.SetValue(629, c, *((byte*)pbyDst + 1));
+                propRec.SetValue(627, c, (str = GetStringUtf8(pbyDst - 256, 256)));
+                propRec.SetValue(628, c, *(pbyDst + 0));
+                propRec.SetValue(629, c, *(pbyDst + 1));
             }
             propRec.SetValue(630, *((ushort*)((byte*)pDat + 314412)));
             propRec.SetValue(631, *((byte*)pDat + 314414));
             pbyDst = (byte*)pDat + 314416;
             for (int c = 0; c < 8; c++, pbyDst += 256)
             {
-                propRec.SetValue(632, c, (str = GetStringUtf8((byte*)pbyDst + 0, 256)));
+                propRec.SetValue(632, c, (str = GetStringUtf8(pbyDst + 0, 256)));
             }
             propRec.SetValue(633, (*((byte*)pDat + 319724) == 1) ? true : false);
             propRec.SetValue(634, (str = GetStringUtf8((byte*)pDat + 319728, 256)));
@@ -505,7 +505,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDst = (byte*)pDat + 322240;
             for (int c = 0; c < 128; c++, pbyDst += 2)
             {
-                propRec.SetValue(971, c, *((ushort*)((byte*)pbyDst + 0)));
+                propRec.SetValue(971, c, *((ushort*)(pbyDst + 0)));
             }
             propRec.SetValue(972, *((byte*)pDat + 322496));
             propRec.SetValue(973, *((ushort*)((byte*)pDat + 322498)));
@@ -520,16 +520,16 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDstG = (byte*)pDat + 324321;
             for (int c = 0; c < 4; c++, pbyDstG += 8)
             {
-                propRec.SetValue(657, c, (*((byte*)pbyDstG - 1) == 1) ? true : false);
-                propRec.SetValue(658, c, (*((byte*)pbyDstG + 0) == 1) ? true : false);
-                propRec.SetValue(659, c, (*((byte*)pbyDstG + 1) == 1) ? true : false);
-                propRec.SetValue(660, c, (*((byte*)pbyDstG + 2) == 1) ? true : false);
-                propRec.SetValue(661, c, (*((byte*)pbyDstG + 3) == 1) ? true : false);
-                propRec.SetValue(662, c, (*((byte*)pbyDstG + 4) == 1) ? true : false);
-                propRec.SetValue(663, c, (*((byte*)pbyDstG + 5) == 1) ? true : false);
+                propRec.SetValue(657, c, (*(pbyDstG - 1) == 1) ? true : false);
+                propRec.SetValue(658, c, (*(pbyDstG + 0) == 1) ? true : false);
+                propRec.SetValue(659, c, (*(pbyDstG + 1) == 1) ? true : false);
+                propRec.SetValue(660, c, (*(pbyDstG + 2) == 1) ? true : false);
+                propRec.SetValue(661, c, (*(pbyDstG + 3) == 1) ? true : false);
+                propRec.SetValue(662, c, (*(pbyDstG + 4) == 1) ? true : false);
+                propRec.SetValue(663, c, (*(pbyDstG + 5) == 1) ? true : false);
                 for (int db = 0; db < 128; db++, pbMap += 4)
                 {
-                    propRec.SetValue(664, c, db, *((byte*)pbMap) == 0x01 ? true : false);
+                    propRec.SetValue(664, c, db, *pbMap == 0x01 ? true : false);
                 }
             }
             // Settings 665..669 and 1010 are stored under index 0 only.
@@ -544,12 +544,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // same records are read again below for setting 0x3f1 starting at 327065.
             for (int c = 0; c < 256; c++, pbyDst += 588)
             {
-                propRec.SetValue(670, c, (str = GetStringUtf8((byte*)pbyDst - 36, 33)));
-                propRec.SetValue(671, c, (str = GetStringUtf8((byte*)pbyDst + 0, 33)));
-                propRec.SetValue(672, c, (*((byte*)pbyDst + 36) == 1) ? true : false);
-                propRec.SetValue(673, c, *((byte*)pbyDst + 37));
-                propRec.SetValue(674, c, *((byte*)pbyDst + 38));
-                propRec.SetValue(1008, c, *((byte*)pbyDst + 39));
+                propRec.SetValue(670, c, (str = GetStringUtf8(pbyDst - 36, 33)));
+                propRec.SetValue(671, c, (str = GetStringUtf8(pbyDst + 0, 33)));
+                propRec.SetValue(672, c, (*(pbyDst + 36) == 1) ? true : false);
+                propRec.SetValue(673, c, *(pbyDst + 37));
+                propRec.SetValue(674, c, *(pbyDst + 38));
+                propRec.SetValue(1008, c, *(pbyDst + 39));
             }
             propRec.SetValue(675, (str = GetStringUtf8((byte*)pDat + 477516, 33)));
             propRec.SetValue(676, (str = GetStringUtf8((byte*)pDat + 477552, 33)));
@@ -557,10 +557,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // 32 entries of 68 bytes. The 64-byte string precedes the base.
             for (int c = 0; c < 32; c++, pbyDst += 68)
             {
-                propRec.SetValue(677, c, (str = GetStringUtf8((byte*)pbyDst - 64, 64)));
-                propRec.SetValue(678, c, (*((byte*)pbyDst + 0) == 1) ? true : false);
-                propRec.SetValue(679, c, *((byte*)pbyDst + 1));
-                propRec.SetValue(680, c, *((byte*)pbyDst + 2));
+                propRec.SetValue(677, c, (str = GetStringUtf8(pbyDst - 64, 64)));
+                propRec.SetValue(678, c, (*(pbyDst + 0) == 1) ? true : false);
+                propRec.SetValue(679, c, *(pbyDst + 1));
+                propRec.SetValue(680, c, *(pbyDst + 2));
             }
             propRec.SetValue(681, *((byte*)pDat + 479764));
             propRec.SetValue(682, *((byte*)pDat + 479765));
@@ -583,12 +583,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // Read order does not follow file order from here on.
             for (int i = 0; i < 128; i++)
             {
-                propRec.SetValue(979, (int)i, *((byte*)pDat + 301684 + i));
+                propRec.SetValue(979, i, *((byte*)pDat + 301684 + i));
             }
             // 980 and 981 are 16-bit fields, while 982 and 983 are 32-bit ints, read at 301676 and
             // 301680.
-            propRec.SetValue(980, (ushort)(*((ushort*)((byte*)pDat + 301672))));
-            propRec.SetValue(981, (ushort)(*((ushort*)((byte*)pDat + 301674))));
+            propRec.SetValue(980, *((ushort*)((byte*)pDat + 301672)));
+            propRec.SetValue(981, *((ushort*)((byte*)pDat + 301674)));
             propRec.SetValue(982, *((int*)((byte*)pDat + 301676)));
             propRec.SetValue(983, *((int*)((byte*)pDat + 301680)));
             propRec.SetValue(984, *((byte*)pDat + 308608));
@@ -605,22 +605,22 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // 256-byte string.
             for (int c = 0; c < 2; c++, pbyDst += 324)
             {
-                propRec.SetValue(990, c, *((byte*)pbyDst - 4));
-                byte[] abyAdmin = new byte[64];
+                propRec.SetValue(990, c, *(pbyDst - 4));
+                byte[] abyCabratePattern = new byte[64];
                 for (int i = 0; i < 64; i++)
                 {
-                    abyAdmin[i] = *((byte*)pbyDst + i);
+                    abyCabratePattern[i] = *(pbyDst + i);
                 }
-                propRec.SetValue(991, c, abyAdmin);
-                propRec.SetValue(992, c, (str = GetStringUtf8((byte*)pbyDst + 64, 256)));
+                propRec.SetValue(991, c, abyCabratePattern);
+                propRec.SetValue(992, c, (str = GetStringUtf8(pbyDst + 64, 256)));
             }
             pbyDst = (byte*)pDat + 324297;
             for (int c = 0; c < 2; c++, pbyDst += 8)
             {
-                propRec.SetValue(993, c, *((byte*)pbyDst - 1));
-                propRec.SetValue(994, c, *((byte*)pbyDst + 0));
-                propRec.SetValue(995, c, *((byte*)pbyDst + 3));
-                propRec.SetValue(996, c, *((byte*)pbyDst + 4));
+                propRec.SetValue(993, c, *(pbyDst - 1));
+                propRec.SetValue(994, c, *(pbyDst + 0));
+                propRec.SetValue(995, c, *(pbyDst + 3));
+                propRec.SetValue(996, c, *(pbyDst + 4));
             }
             propRec.SetValue(997, *((byte*)pDat + 322832));
             pbyDst = (byte*)pDat + 322900;
@@ -628,14 +628,14 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // strings at +0 and +36.
             for (int c = 0; c < 5; c++, pbyDst += 136)
             {
-                byte[] abyIpAddr = new byte[64];
+                byte[] abyAnnounceTable = new byte[64];
                 for (int i = 0; i < 64; i++)
                 {
-                    abyIpAddr[i] = *((byte*)pbyDst - 64 + i);
+                    abyAnnounceTable[i] = *(pbyDst - 64 + i);
                 }
-                propRec.SetValue(998, c, abyIpAddr);
-                propRec.SetValue(999, c, (str = GetStringUtf8((byte*)pbyDst + 0, 33)));
-                propRec.SetValue(1000, c, (str = GetStringUtf8((byte*)pbyDst + 36, 33)));
+                propRec.SetValue(998, c, abyAnnounceTable);
+                propRec.SetValue(999, c, (str = GetStringUtf8(pbyDst + 0, 33)));
+                propRec.SetValue(1000, c, (str = GetStringUtf8(pbyDst + 36, 33)));
             }
             propRec.SetValue(1001, *((byte*)pDat + 479800));
             propRec.SetValue(1002, (str = GetStringUtf8((byte*)pDat + 479804, 33)));
@@ -644,25 +644,25 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // at +0, +4 and +8.
             for (int c = 0; c < 20; ++c, pbyDst += 16)
             {
-                propRec.SetValue(1004, c, *((byte*)pbyDst - 4));
-                byte[] abyIpAddr = new byte[4];
+                propRec.SetValue(1004, c, *(pbyDst - 4));
+                byte[] abyExtClass = new byte[4];
                 for (int i = 0; i < 4; i++)
                 {
-                    abyIpAddr[i] = *((byte*)pbyDst + i);
+                    abyExtClass[i] = *(pbyDst + i);
                 }
-                propRec.SetValue(1005, c, abyIpAddr);
-                byte[] abyIpAddrM = new byte[4];
+                propRec.SetValue(1005, c, abyExtClass);
+                byte[] abyExtCod = new byte[4];
                 for (int i = 0; i < 4; i++)
                 {
-                    abyIpAddrM[i] = *((byte*)pbyDst + 4 + i);
+                    abyExtCod[i] = *(pbyDst + 4 + i);
                 }
-                propRec.SetValue(1006, c, abyIpAddrM);
-                byte[] abyIpAddrD = new byte[4];
+                propRec.SetValue(1006, c, abyExtCod);
+                byte[] abyExtType = new byte[4];
                 for (int i = 0; i < 4; i++)
                 {
-                    abyIpAddrD[i] = *((byte*)pbyDst + 8 + i);
+                    abyExtType[i] = *(pbyDst + 8 + i);
                 }
-                propRec.SetValue(1007, c, abyIpAddrD);
+                propRec.SetValue(1007, c, abyExtType);
             }
             pbyDst = (byte*)pDat + 327065;
             // Reads the same 588-byte records as the loop above, this time the 128 two-byte pairs
@@ -670,7 +670,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // state is 2; if both bytes are 1, it is 0; otherwise it is 1.
             for (int c = 0; c < 256; c++, pbyDst += 588)
             {
-                pbMap = (byte*)pbyDst;
+                pbMap = pbyDst;
                 for (int db = 0; db < 128; db++, pbMap += 4)
                 {
                     if ((*(pbMap - 1)) == 0x01)
@@ -699,7 +699,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDst = (byte*)pDat + 422;
             for (int c = 0; c < 192; c++, pbyDst += 392)
             {
-                propRec.SetValue(1017, c, *((byte*)pbyDst + 0));
+                propRec.SetValue(1017, c, *(pbyDst + 0));
             }
             propRec.SetValue(1018, *((byte*)pDat + 321044));
             propRec.SetValue(1019, *((byte*)pDat + 321045));
@@ -711,8 +711,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDst = (byte*)pDat + 457;
             for (int c = 0; c < 192; c++, pbyDst += 392)
             {
-                propRec.SetValue(1023, c, *((byte*)pbyDst - 34));
-                propRec.SetValue(1024, c, *((byte*)pbyDst + 0));
+                propRec.SetValue(1023, c, *(pbyDst - 34));
+                propRec.SetValue(1024, c, *(pbyDst + 0));
             }
             propRec.SetValue(1025, *((byte*)pDat + 82210));
             pbyDst = (byte*)pDat + 300828;
@@ -720,8 +720,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // +0.
             for (int c = 0; c < 16; c++, pbyDst += 56)
             {
-                propRec.SetValue(1026, c, (str = GetStringUtf8((byte*)pbyDst - 52, 49)));
-                propRec.SetValue(1027, c, *((ushort*)((byte*)pbyDst + 0)));
+                propRec.SetValue(1026, c, (str = GetStringUtf8(pbyDst - 52, 49)));
+                propRec.SetValue(1027, c, *((ushort*)(pbyDst + 0)));
             }
             propRec.SetValue(1028, *((byte*)pDat + 479773));
             for (int i = 0; i < 8; i++)
@@ -736,32 +736,32 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDst = (byte*)pDat + 82224;
             for (int c = 0; c < 128; c++, pbyDst += 568)
             {
-                propRec.SetValue(1039, c, (str = GetStringUtf8((byte*)pbyDst + 0, 49)));
+                propRec.SetValue(1039, c, (str = GetStringUtf8(pbyDst + 0, 49)));
             }
             pbyDst = (byte*)pDat + 227640;
             for (int c = 0; c < 128; c++, pbyDst += 568)
             {
-                propRec.SetValue(1040, c, (str = GetStringUtf8((byte*)pbyDst + 0, 49)));
+                propRec.SetValue(1040, c, (str = GetStringUtf8(pbyDst + 0, 49)));
             }
             pbyDst = (byte*)pDat + 316732;
             // Five 652-byte entries. Five single bytes at -268..-264 sit before two 256-byte
             // strings and two 64-byte strings.
             for (int c = 0; c < 5; c++, pbyDst += 652)
             {
-                propRec.SetValue(1041, c, (str = GetStringUtf8((byte*)pbyDst - 256, 256)));
-                propRec.SetValue(1042, c, (str = GetStringUtf8((byte*)pbyDst + 0, 256)));
-                propRec.SetValue(1043, c, (str = GetStringUtf8((byte*)pbyDst + 256, 64)));
-                propRec.SetValue(1044, c, (str = GetStringUtf8((byte*)pbyDst + 320, 64)));
-                propRec.SetValue(1045, c, *((byte*)pbyDst - 268));
-                propRec.SetValue(1046, c, *((byte*)pbyDst - 267));
-                propRec.SetValue(1047, c, *((byte*)pbyDst - 266));
-                propRec.SetValue(1048, c, *((byte*)pbyDst - 265));
-                propRec.SetValue(1049, c, *((byte*)pbyDst - 264));
+                propRec.SetValue(1041, c, (str = GetStringUtf8(pbyDst - 256, 256)));
+                propRec.SetValue(1042, c, (str = GetStringUtf8(pbyDst + 0, 256)));
+                propRec.SetValue(1043, c, (str = GetStringUtf8(pbyDst + 256, 64)));
+                propRec.SetValue(1044, c, (str = GetStringUtf8(pbyDst + 320, 64)));
+                propRec.SetValue(1045, c, *(pbyDst - 268));
+                propRec.SetValue(1046, c, *(pbyDst - 267));
+                propRec.SetValue(1047, c, *(pbyDst - 266));
+                propRec.SetValue(1048, c, *(pbyDst - 265));
+                propRec.SetValue(1049, c, *(pbyDst - 264));
             }
             pbyDst = (byte*)pDat + 479776;
             for (int c = 0; c < 8; c++)
             {
-                propRec.SetValue(1051, c, *((byte*)pbyDst + c));
+                propRec.SetValue(1051, c, *(pbyDst + c));
             }
             propRec.SetValue(1052, *((byte*)pDat + 479774));
             propRec.SetValue(1053, *((byte*)pDat + 308610));
@@ -776,12 +776,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             pbyDstG = (byte*)pDat + 324327;
             for (int c = 0; c < 4; c++, pbyDstG += 8)
             {
-                propRec.SetValue(1062, c, ((*((byte*)pbyDstG + 0) == 0x01) ? true : false));
+                propRec.SetValue(1062, c, ((*(pbyDstG + 0) == 0x01) ? true : false));
             }
             propRec.SetValue(1063, (str = GetStringUtf8((byte*)pDat + 479864, 9)));
-            // 0x0bb8 (3000) is the success code used throughout this class. The validators compare
+            // OK_CODE (3000) is the success code used throughout this class. The validators compare
             // against it too.
-            return 0x0bb8;
+            return OK_CODE;
         }
 
         /// <summary>
@@ -793,20 +793,20 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int nRet;
             // CheckVerBin is called with the ushort at offset 4, which is where SetupVerBin writes
             // the software version.
-            if ((nRet = CheckVerBin(*((ushort*)(pFileBuf + 4)))) != 0xbb8)
+            if ((nRet = CheckVerBin(*((ushort*)(pFileBuf + 4)))) != OK_CODE)
             {
                 AppLog.WriteOld(
                     string.Format("File Version Error!::{0:D} 0x{1:X2}",
                     3718, *((ushort*)(pFileBuf + 4))));
                 return nRet;
             }
-            if ((nRet = CheckSizeBin(dwFileLen)) != 0xbb8)
+            if ((nRet = CheckSizeBin(dwFileLen)) != OK_CODE)
             {
                 AppLog.WriteOld(string.Concat("Size Error!:",
                     3726.ToString()));
                 return nRet;
             }
-            return 0xbb8;
+            return OK_CODE;
         }
 
         protected override ushort GetSoftwareVersion()
@@ -832,7 +832,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             ushort uw;
             *((ushort*)((byte*)pDat + 4)) = (uw = GetSoftwareVersion());
             *((short*)((byte*)pDat + 6)) = (short)(((uw & 0xff) + (uw >> 8)));
-            return 0xbb8;
+            return OK_CODE;
         }
 
         /// <summary>
@@ -844,14 +844,14 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             if (*(pFileBuf + 8) != 0x20)
             {
-                return 0xbc6;
+                return ERR_MODEL_CHANGE;
             }
 
             int nRet;
             ushort uwF = *((ushort*)(pFileBuf + 4));
             if (GetSoftwareVersion() <= uwF)
             {
-                if ((nRet = CheckVerBinAll(uwF)) != 0xbb8)
+                if ((nRet = CheckVerBinAll(uwF)) != OK_CODE)
                 {
                     AppLog.WriteOld(
                         string.Format(
@@ -859,20 +859,20 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                             3759, *((ushort*)(pFileBuf + 4))));
                     return nRet;
                 }
-                if ((nRet = CheckSizeBinAll(dwFileLen)) != 0xbb8)
+                if ((nRet = CheckSizeBinAll(dwFileLen)) != OK_CODE)
                 {
                     AppLog.WriteOld(string.Concat("Size Error!:", 3767.ToString()));
                     return nRet;
                 }
             }
-            return 0xbb8;
+            return OK_CODE;
         }
 
         protected virtual int CheckVerBinAll(ushort fileVersion)
         {
             int nRet;
             // Returns 0xbd8 for any version other than this class's own.
-            nRet = ((0xf6fd != fileVersion) ? 0xbd8 : 0xbb8);
+            nRet = ((0xf6fd != fileVersion) ? 0xbd8 : OK_CODE);
             return nRet;
         }
 
@@ -881,7 +881,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int nRet;
             // Returns 0xbd6 unless the length is exactly the full file size. Truncated files and
             // files with extra bytes are both rejected.
-            nRet = ((479888 != len) ? 0xbd6 : 0xbb8);
+            nRet = ((479888 != len) ? 0xbd6 : OK_CODE);
             return nRet;
         }
         #endregion

@@ -162,7 +162,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 propRec.SetValue((int)SetupDataNos.DATA_NO_USER_METAL_FONT_COLOR3, set_no, *((byte*)pDat + 87 + (set_no * 392)));
 
                 // 指標文字列
-                str = GetStringUtf8((byte*)((byte*)pDat + 88 + (set_no * 392)), 33);	//	指標名
+                str = GetStringUtf8((byte*)pDat + 88 + (set_no * 392), 33);	//	指標名
                 propRec.SetValue((int)SetupDataNos.DATA_NO_USER_METAL_TEXT, set_no, str);
 
                 // 地中センサー有効設定
@@ -172,14 +172,14 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 propRec.SetValue((int)SetupDataNos.DATA_NO_USER_METAL_VOICE_STATUS, set_no, *(UInt16*)((byte*)pDat + 122 + (set_no * 392)));
 
                 //音声データの取得
-                str = GetStringUtf8((byte*)((byte*)pDat + 124 + (set_no * 392)), 256);     //  指標音
+                str = GetStringUtf8((byte*)pDat + 124 + (set_no * 392), 256);     //  指標音
                 propRec.SetValue((int)SetupDataNos.DATA_NO_USER_METAL_VOICE_FILE, set_no, str);
 
                 // 振動パターン１～３ 振動時間　1～60s
                 byte[] Pattern = new byte[6];
                 for (int cnt_try = 0; cnt_try < Pattern.GetLength(0); cnt_try++)
                 {
-                    Pattern[cnt_try] = *((byte*)((byte*)pDat + 380 + (set_no * 392) + cnt_try));
+                    Pattern[cnt_try] = *((byte*)pDat + 380 + (set_no * 392) + cnt_try);
                 }
                 propRec.SetValue((int)SetupDataNos.DATA_NO_USER_METAL_VEIB_PATTERN, set_no, Pattern);
 
@@ -188,14 +188,14 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
 
                 //タッチ登録名の取得
-                str = GetStringUtf8((byte*)((byte*)pDat + 388 + (set_no * 392)), 33);     //  タッチ登録名
+                str = GetStringUtf8((byte*)pDat + 388 + (set_no * 392), 33);     //  タッチ登録名
                 propRec.SetValue((int)SetupDataNos.DATA_NO_USER_METAL_TOUCH_NAME, set_no, str);
 
                 // 通知フラグ
                 propRec.SetValue((int)SetupDataNos.DATA_NO_USER_METAL_ALARM_FLAG, set_no, *((byte*)pDat + 421 + (set_no * 392)));
 
                 // 通知名
-                str = GetStringUtf8((byte*)((byte*)pDat + 424 + (set_no * 392)), 33);
+                str = GetStringUtf8((byte*)pDat + 424 + (set_no * 392), 33);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_USER_METAL_ALARM_NAME, set_no, str);
 
             }
@@ -274,7 +274,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 propRec.SetValue((int)SetupDataNos.DATA_NO_USP_W20_G1_UNDER, set_no, *((byte*)pDat + 76097 + (set_no * 8)));
             }
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 77116), 33);
+            str = GetStringUtf8((byte*)pDat + 77116, 33);
             propRec.SetValue((int)SetupDataNos.DATA_NO_USP_W20_NAME, str);
 
             for (int cnt_try = 0; cnt_try < 7; cnt_try++)
@@ -521,9 +521,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             for (int set_no = 0; set_no < 128; set_no++)
             {
                 //基準キーストローク角度
-                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_START, set_no, *((byte*)((byte*)pDat + 300508 - 128 + (set_no * 1))));
+                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_START, set_no, *((byte*)pDat + 300508 - 128 + (set_no * 1)));
                 //基準キーストローク振幅
-                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_END, set_no, *((byte*)((byte*)pDat + 300508 + (set_no * 1))));
+                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_END, set_no, *((byte*)pDat + 300508 + (set_no * 1)));
             }
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_MG_MOUSE_SET, *((byte*)pDat + 300636));
@@ -548,7 +548,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             for (int set_no = 0; set_no < 128; set_no++)
             {
                 // 自由指標メッセージ
-                str = GetStringUtf8((byte*)((byte*)pDat + 301816 + (set_no * 52)), 49);
+                str = GetStringUtf8((byte*)pDat + 301816 + (set_no * 52), 49);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_SET_MESG_USER, set_no, str);
             }
 
@@ -559,7 +559,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             for (int set_no = 0; set_no < 128; set_no++)
             {
                 //自動切り替え閾値1
-                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_STROKE, set_no, *((byte*)((byte*)pDat + 308476 + (set_no * 1))));
+                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_STROKE, set_no, *((byte*)pDat + 308476 + (set_no * 1)));
             }
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_TEST_MODE, *((byte*)pDat + 308604));
@@ -569,7 +569,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             for (int set_no = 0; set_no < 40; set_no++)
             {
-                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_OTHER, set_no, *((byte*)((byte*)pDat + 308612 + (set_no * 1))));
+                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_OTHER, set_no, *((byte*)pDat + 308612 + (set_no * 1)));
             }
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_COLOR_FLG, *((byte*)pDat + 308652));
@@ -585,7 +585,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             for (int set_no = 0; set_no < 128; set_no++)
             {
-                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_GROUP_SKIP, set_no, *((byte*)((byte*)pDat + 308660 + (set_no * 1))));
+                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_GROUP_SKIP, set_no, *((byte*)pDat + 308660 + (set_no * 1)));
             }
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_METAL_OFFSET, *((byte*)pDat + 308788));	//金属検出位置
@@ -593,14 +593,14 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             for (int set_no = 0; set_no < 128; set_no++)
             {
-                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_USER_SKIP, set_no, *((byte*)((byte*)pDat + 308792 + (set_no * 1))));
+                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_USER_SKIP, set_no, *((byte*)pDat + 308792 + (set_no * 1)));
             }
 
             //自由指標「区分け」のデータ文字
             for (int set_no = 0; set_no < 8; set_no++)
             {
                 // Eight 52-byte slots from 308920 end at 309336, where the MG_CM bytes start.
-                str = GetStringUtf8((byte*)((byte*)pDat + 308920 + (set_no * 52)), 49);
+                str = GetStringUtf8((byte*)pDat + 308920 + (set_no * 52), 49);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_USER_NAME, set_no, str);
             }
 
@@ -613,7 +613,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             //
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_CM_MEASURMENT_LEVEL, *((byte*)pDat + 309352));
-            b = ((*((byte*)((byte*)pDat + 309353)) == 0x01) ? true : false);
+            b = ((*((byte*)pDat + 309353) == 0x01) ? true : false);
             propRec.SetValue((int)SetupDataNos.DATA_NO_CM_COLOR, b);
             propRec.SetValue((int)SetupDataNos.DATA_NO_CM_SPEED_LEVEL, *((byte*)pDat + 309354));
             propRec.SetValue((int)SetupDataNos.DATA_NO_CM_DEFAULT, *((byte*)pDat + 309355));
@@ -665,19 +665,19 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             propRec.SetValue((int)SetupDataNos.DATA_NO_NON_SYMMETRIC_OFFSET_X, NON_SYMMETRIC_X);
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_NON_SYMMETRIC_OFFSET_MODE, *((byte*)pDat + 309544));	//オフセットモード０
-            str = GetStringUtf8((byte*)((byte*)pDat + 309548), 64);
+            str = GetStringUtf8((byte*)pDat + 309548, 64);
             propRec.SetValue((int)SetupDataNos.DATA_NO_NON_SYMMETRIC_OFFSET_NAME, str);	//オフセット文字列
-            str = GetStringUtf8((byte*)((byte*)pDat + 309612), 64);
+            str = GetStringUtf8((byte*)pDat + 309612, 64);
             propRec.SetValue((int)SetupDataNos.DATA_NO_NON_SYMMETRIC_OFFSET_NAME_X, str);	//オフセット文字列
-            str = GetStringUtf8((byte*)((byte*)pDat + 309676), 256);
+            str = GetStringUtf8((byte*)pDat + 309676, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_NON_SYMMETRIC_MESSAGE, str);	//オフセット文字列
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_NON_SYMMETRIC_OFFSET_MODE_X, *((byte*)pDat + 309932));	//オフセットモード１
-            str = GetStringUtf8((byte*)((byte*)pDat + 309936), 64);
+            str = GetStringUtf8((byte*)pDat + 309936, 64);
             propRec.SetValue((int)SetupDataNos.DATA_NO_NON_SYMMETRIC_OFFSET_NAME_X2, str);	//オフセット文字列
-            str = GetStringUtf8((byte*)((byte*)pDat + 310000), 64);
+            str = GetStringUtf8((byte*)pDat + 310000, 64);
             propRec.SetValue((int)SetupDataNos.DATA_NO_NON_SYMMETRIC_OFFSET_NAME_X_X2, str);	//オフセット文字列
-            str = GetStringUtf8((byte*)((byte*)pDat + 310064), 256);
+            str = GetStringUtf8((byte*)pDat + 310064, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_NON_SYMMETRIC_MESSAGE_X2, str);	//オフセット文字列
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_LINE_LSH_EN, *((byte*)pDat + 310320));
@@ -689,42 +689,42 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_LINE_AUTO, b2);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_LINE_TIMER, *((UInt16*)((byte*)pDat + 310328)));
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_LINE_SELECTION, *((byte*)pDat + 310330));
-            str = GetStringUtf8((byte*)((byte*)pDat + 310336), 512);
+            str = GetStringUtf8((byte*)pDat + 310336, 512);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_COL_SELECTION_MESSAGE, str);
-            str = GetStringUtf8((byte*)((byte*)pDat + 310848), 512);
+            str = GetStringUtf8((byte*)pDat + 310848, 512);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_COL_SELECTION_MESSAGE2, str);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_PWR, *((UInt16*)((byte*)pDat + 311360)));
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_PWR_VAL, *((byte*)pDat + 311362));
-            str = GetStringUtf8((byte*)((byte*)pDat + 311368), 512);
+            str = GetStringUtf8((byte*)pDat + 311368, 512);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_PWR_MESSAGE, str);
-            str = GetStringUtf8((byte*)((byte*)pDat + 311880), 512);
+            str = GetStringUtf8((byte*)pDat + 311880, 512);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_BATTERY_MESSAGE, str);
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_BATTERY, *((UInt16*)((byte*)pDat + 312392)));
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_BATTERY_VAL, *((byte*)pDat + 312394));
-            str = GetStringUtf8((byte*)((byte*)pDat + 312400), 256);
+            str = GetStringUtf8((byte*)pDat + 312400, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_BATTERY_MESSAGE1, str);
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_THG, *((UInt16*)((byte*)pDat + 312656)));
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_THG_RATE, *((byte*)pDat + 312658));
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_THG_RATE_VAL, *((byte*)pDat + 312659));
-            str = GetStringUtf8((byte*)((byte*)pDat + 312660), 256);
+            str = GetStringUtf8((byte*)pDat + 312660, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_THG_RATE_MESSAGE, str);
-            str = GetStringUtf8((byte*)((byte*)pDat + 312916), 256);
+            str = GetStringUtf8((byte*)pDat + 312916, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_THG_MESSAGE, str);
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 313172), 33);
+            str = GetStringUtf8((byte*)pDat + 313172, 33);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_VOICE_SYNTH_A_SH_05hz, str);
-            str = GetStringUtf8((byte*)((byte*)pDat + 313208), 33);
+            str = GetStringUtf8((byte*)pDat + 313208, 33);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_VOICE_SYNTH_A_END_05hz, str);
-            str = GetStringUtf8((byte*)((byte*)pDat + 313244), 128);
+            str = GetStringUtf8((byte*)pDat + 313244, 128);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_SOLID_VOICE, str);
 
             for (int set_no = 0; set_no < 4; set_no++)
             {
                 // Four 260-byte records. The 256-byte voice string comes first, at 313372 + set_no
                 // * 260. The UUG and gain bytes follow it at +256 and +257.
-                str = GetStringUtf8((byte*)((byte*)pDat + 313628 + (set_no * 260 - 256)), 256);
+                str = GetStringUtf8((byte*)pDat + 313628 + (set_no * 260 - 256), 256);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_CALIBRATION_VOICE, set_no, str);
 
                 propRec.SetValue((int)SetupDataNos.DATA_NO_LSH_CALI_UUG, set_no, *((byte*)pDat + 313628 + (set_no * 260)));
@@ -738,43 +738,43 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // calibration message records read further down.
             for (int set_no = 0; set_no < 4 * 2; set_no++)
             {
-                str = GetStringUtf8((byte*)((byte*)pDat + 314416 + (set_no * 256)), 256);
+                str = GetStringUtf8((byte*)pDat + 314416 + (set_no * 256), 256);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_CALI_USER_ADD, set_no, str);
             }
 
             b = ((*((byte*)pDat + 319724) == 0x01) ? true : false);
             propRec.SetValue((int)SetupDataNos.DATA_NO_LSH_CALI_STARTUP, b);
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 319728), 256);
+            str = GetStringUtf8((byte*)pDat + 319728, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_CALI_USER_INIT_MESSAGE_REVERSED, str);
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 319984), 256);
+            str = GetStringUtf8((byte*)pDat + 319984, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_CALI_USER_INIT_MESSAGE, str);
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 320240), 33);
+            str = GetStringUtf8((byte*)pDat + 320240, 33);
             propRec.SetValue((int)SetupDataNos.DATA_NO_LSH_CALI_VOICE_SPEED_LABEL, str);
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 320276), 256);
+            str = GetStringUtf8((byte*)pDat + 320276, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_CALI_USER_INIT_MESSAGE_REVERSED2, str);
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 320532), 256);
+            str = GetStringUtf8((byte*)pDat + 320532, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_CALI_USER_INIT_MESSAGE2, str);
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 320788), 256);
+            str = GetStringUtf8((byte*)pDat + 320788, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_PINPOINT_COL_SELECTION_MESSAGE3, str);
 
             // This string ends at 321380, which is where the 33-byte start-announce name begins.
-            str = GetStringUtf8((byte*)((byte*)pDat + 321124), 256);
+            str = GetStringUtf8((byte*)pDat + 321124, 256);
             propRec.SetValue((int)SetupDataNos.DATA_NO_LSH_CALI_INI_MESSAGE5, str);
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 321380), 33);   //校正開始のアナウンスのファイル名
+            str = GetStringUtf8((byte*)pDat + 321380, 33);   //校正開始のアナウンスのファイル名
             propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_START, str);
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 321416), 33);   //校正完了の
+            str = GetStringUtf8((byte*)pDat + 321416, 33);   //校正完了の
             propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_COMPLETE, str);
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_FRQ_ACTIVE, *((byte*)pDat + 321452));
-            str = GetStringUtf8((byte*)((byte*)pDat + 321456), 256);         //校正周波数のアナウンスのファイル名
+            str = GetStringUtf8((byte*)pDat + 321456, 256);         //校正周波数のアナウンスのファイル名
             propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_FRQ_ANNOUNCE, str);
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_TABLE_DATA_FRQ_PUSH_SP, *((byte*)pDat + 321712));
@@ -782,9 +782,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             propRec.SetValue((int)SetupDataNos.DATA_NO_MANUAL_ALGO_SET_AV, *((byte*)pDat + 321717));
             propRec.SetValue((int)SetupDataNos.DATA_NO_MANUAL_ALGO_SET_TAU, *((byte*)pDat + 321720));
             propRec.SetValue((int)SetupDataNos.DATA_NO_MANUAL_ALGO_SET_PLIMIT, *((UInt16*)((byte*)pDat + 321722)));
-            str = GetStringUtf8((byte*)((byte*)pDat + 321724), 256);  //校正周波数テーブルのエラー
+            str = GetStringUtf8((byte*)pDat + 321724, 256);  //校正周波数テーブルのエラー
             propRec.SetValue((int)SetupDataNos.DATA_NO_TABLE_DATA_FRQ_PUSH, str);
-            str = GetStringUtf8((byte*)((byte*)pDat + 321980), 256);  //校正周波数テーブルのエラー
+            str = GetStringUtf8((byte*)pDat + 321980, 256);  //校正周波数テーブルのエラー
             propRec.SetValue((int)SetupDataNos.DATA_NO_TABLE_DATA_FRQ_PUSH2, str);
 
             // The frequency count byte is followed by 128 sixteen-bit frequencies at 322240 to
@@ -838,11 +838,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
             }
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 326400), 33);
+            str = GetStringUtf8((byte*)pDat + 326400, 33);
             // These fields are stored under index 0 of indexed properties, although only one value
             // exists in the file.
             propRec.SetValue((int)SetupDataNos.DATA_NO_INTEGRAL_CALI_AUTO_SET1_NAME, 0, str);
-            str = GetStringUtf8((byte*)((byte*)pDat + 326436), 33);
+            str = GetStringUtf8((byte*)pDat + 326436, 33);
             propRec.SetValue((int)SetupDataNos.DATA_NO_INTEGRAL_CALI_AUTO_SET2_NAME, 0, str);
             b3 = ((*((byte*)pDat + 326472) == 0x01) ? true : false);
             propRec.SetValue((int)SetupDataNos.DATA_NO_INTEGRAL_CALI_AUTO_SET_PINPOINT, 0, b3);
@@ -855,9 +855,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 // 256 records of 588 bytes start at 326988. Each has two 33-byte names at +0 and
                 // +36, four selector bytes at +72 to +75, then 128 four-byte entries from +76 (76
                 // + 128 * 4 = 588). 326988 + 256 * 588 = 477516, the group-1 name.
-                str = GetStringUtf8((byte*)((byte*)pDat + 327024 - 36 + (set_no * 588)), 33);
+                str = GetStringUtf8((byte*)pDat + 327024 - 36 + (set_no * 588), 33);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_INTEGRAL_CALI_FRQ_NAME, set_no, str);
-                str = GetStringUtf8((byte*)((byte*)pDat + 327024 + (set_no * 588)), 33);
+                str = GetStringUtf8((byte*)pDat + 327024 + (set_no * 588), 33);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_INTEGRAL_CALI_FRQ_NAME2, set_no, str);
 
                 b3 = ((*((byte*)pDat + 327060 + (set_no * 588)) == 0x01) ? true : false);
@@ -867,16 +867,16 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 propRec.SetValue((int)SetupDataNos.DATA_NO_INTEGRAL_CALI_FRQ_TYPE_SEL, set_no, *((byte*)pDat + 327060 + 1 + 1 + 1 + (set_no * 588)));
             }
 
-            str = GetStringUtf8((byte*)((byte*)pDat + 477516), 33);
+            str = GetStringUtf8((byte*)pDat + 477516, 33);
             propRec.SetValue((int)SetupDataNos.DATA_NO_INTEGRAL_CALI_GROUP1_NAME, str);
-            str = GetStringUtf8((byte*)((byte*)pDat + 477552), 33);
+            str = GetStringUtf8((byte*)pDat + 477552, 33);
             propRec.SetValue((int)SetupDataNos.DATA_NO_INTEGRAL_CALI_GROUP2_NAME, str);
 
             for (int set_no = 0; set_no < 32; set_no++)
             {
                 // 32 records of 68 bytes start at 477588: a 64-byte label, then the active flag
                 // and two selectors. 477588 + 32 * 68 = 479764, OPTION1.
-                str = GetStringUtf8((byte*)((byte*)pDat + 477652 - 64 + (set_no * 68)), 64);
+                str = GetStringUtf8((byte*)pDat + 477652 - 64 + (set_no * 68), 64);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_INTEGRAL_CALI_GROUP_LABEL, set_no, str);
 
                 b3 = ((*((byte*)pDat + 477652 + (set_no * 68)) == 0x01) ? true : false);
@@ -945,7 +945,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
                 propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_PATTERN, set_no, CabratePattern);
 
-                str = GetStringUtf8((byte*)((byte*)pDat + 323652 + 64 + (set_no * 324)), 256);
+                str = GetStringUtf8((byte*)pDat + 323652 + 64 + (set_no * 324), 256);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_PATTERN_MESSAGE, set_no, str);
             }
 
@@ -972,14 +972,14 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
                 propRec.SetValue((int)SetupDataNos.DATA_NO_ANNOUNCE_EXT_TABLE, set_no, AnnounceTable);
 
-                str = GetStringUtf8((byte*)((byte*)pDat + 322900 + (set_no * 136)), 33);
+                str = GetStringUtf8((byte*)pDat + 322900 + (set_no * 136), 33);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_ANNOUNCE_EXT_SH, set_no, str);
-                str = GetStringUtf8((byte*)((byte*)pDat + 322936 + (set_no * 136)), 33);
+                str = GetStringUtf8((byte*)pDat + 322936 + (set_no * 136), 33);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_ANNOUNCE_EXT_END, set_no, str);
             }
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_SUB_ANNOUNCE_MODE, *((byte*)pDat + 479800));
-            str = GetStringUtf8((byte*)((byte*)pDat + 479804), 33);
+            str = GetStringUtf8((byte*)pDat + 479804, 33);
             propRec.SetValue((int)SetupDataNos.DATA_NO_SUB_ANNOUNCE_NAME, str);
 
             // Twenty 16-byte records start at 322512: a flag byte, 3 unused bytes, then class,
@@ -1047,20 +1047,20 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 // Bytes 422, 423 and 457 of each 392-byte user record (relative 337, 338 and 372)
                 // are read here rather than in the main record loop above.
-                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_MOUSE_LIMIT_WAIT, set_no, *((byte*)((byte*)pDat + 422 + (set_no * 392))));		// YT－マウス変換待ちライン
+                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_MOUSE_LIMIT_WAIT, set_no, *((byte*)pDat + 422 + (set_no * 392)));		// YT－マウス変換待ちライン
             }
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_MG_MOUSE_SEC, *((byte*)pDat + 321044));		// YT－マウス秒数
             propRec.SetValue((int)SetupDataNos.DATA_NO_MG_MOUSE_2DMODE, *((byte*)pDat + 321045));		// YT－マウス2D強制変換
             propRec.SetValue((int)SetupDataNos.DATA_NO_MG_MOUSE_V20, *((byte*)pDat + 321046));		// YT－マウス新タイプ
-            str = GetStringUtf8((byte*)((byte*)pDat + 321052), 33);
+            str = GetStringUtf8((byte*)pDat + 321052, 33);
             propRec.SetValue((int)SetupDataNos.DATA_NO_ANNOUNCE_VELOCITY_SH, str);	// 速度表の開始部データ
-            str = GetStringUtf8((byte*)((byte*)pDat + 321088), 33);
+            str = GetStringUtf8((byte*)pDat + 321088, 33);
             propRec.SetValue((int)SetupDataNos.DATA_NO_ANNOUNCE_VELOCITY_END, str);	// 速度表の前部データ
             for (int set_no = 0; set_no < 192; set_no++)
             {
-                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_MOUSE_H_LIMIT, set_no, *((byte*)((byte*)pDat + 457 - 34 + (set_no * 392))));		// YT－マウス変換待ちライン
-                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_MOUSE_L_LIMIT, set_no, *((byte*)((byte*)pDat + 457 + (set_no * 392))));		// YT－マウス変換待ちライン
+                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_MOUSE_H_LIMIT, set_no, *((byte*)pDat + 457 - 34 + (set_no * 392)));		// YT－マウス変換待ちライン
+                propRec.SetValue((int)SetupDataNos.DATA_NO_MG_MOUSE_L_LIMIT, set_no, *((byte*)pDat + 457 + (set_no * 392)));		// YT－マウス変換待ちライン
             }
 
             propRec.SetValue((int)SetupDataNos.DATA_NO_MG_M_ALL_LIMIT, *((byte*)pDat + 82210));		// 全段階表示の最大段階数
@@ -1070,7 +1070,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 // Sixteen 56-byte records start at 300776: a 49-byte message, then a 16-bit
                 // frequency at +52. They end at 301672.
-                str = GetStringUtf8((byte*)((byte*)pDat + 300828 - 52 + (set_no * 56)), 49);
+                str = GetStringUtf8((byte*)pDat + 300828 - 52 + (set_no * 56), 49);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_PASS_MESSAGE_USER_MESSAGE, set_no, str);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_PASS_MESSAGE_USER_FRQ, set_no, *((UInt16*)((byte*)pDat + 300828 + (set_no * 56))));
             }
@@ -1091,13 +1091,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // separately from that record's other fields.
             for (int set_no = 0; set_no < 128; set_no++)
             {
-                str = GetStringUtf8((byte*)((byte*)pDat + 82224 + (set_no * 568)), 49);
+                str = GetStringUtf8((byte*)pDat + 82224 + (set_no * 568), 49);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_USP_MESSAGE, set_no, str);
             }
 
             for (int set_no = 0; set_no < 128; set_no++)
             {
-                str = GetStringUtf8((byte*)((byte*)pDat + 227640 + (set_no * 568)), 49);
+                str = GetStringUtf8((byte*)pDat + 227640 + (set_no * 568), 49);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_CORE_MESSAGE, set_no, str);
             }
 
@@ -1106,13 +1106,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // 1 at +524 (64) and key 2 at +588 (64). 316464 + 5 * 652 = 319724, the startup flag.
             for (int set_no = 0; set_no < 5; set_no++)
             {
-                str = GetStringUtf8((byte*)((byte*)pDat + 316732 + (set_no * 652) - 256), 256);	//	ファイル名
+                str = GetStringUtf8((byte*)pDat + 316732 + (set_no * 652) - 256, 256);	//	ファイル名
                 propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_MESSAGE_FILENAME, set_no, str);
-                str = GetStringUtf8((byte*)((byte*)pDat + 316732 + (set_no * 652)), 256);	//	確認メッセージ
+                str = GetStringUtf8((byte*)pDat + 316732 + (set_no * 652), 256);	//	確認メッセージ
                 propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_MESSAGE, set_no, str);
-                str = GetStringUtf8((byte*)((byte*)pDat + 316732 + (set_no * 652) + 256), 64);
+                str = GetStringUtf8((byte*)pDat + 316732 + (set_no * 652) + 256, 64);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_MESSAGE_KEY1, set_no, str);	//	キー番号１
-                str = GetStringUtf8((byte*)((byte*)pDat + 316732 + (set_no * 652) + 320), 64);
+                str = GetStringUtf8((byte*)pDat + 316732 + (set_no * 652) + 320, 64);
                 propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_MESSAGE_KEY2, set_no, str);	//	キー番号２
                 propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_MESSAGE_SEARCHGAIN, set_no, *((byte*)pDat + 316732 + (set_no * 652) - 268));	//	探査ゲイン
                 propRec.SetValue((int)SetupDataNos.DATA_NO_CABRATE_MESSAGE_THRESHOLD, set_no, *((byte*)pDat + 316732 + (set_no * 652) - 267));	//	閾値

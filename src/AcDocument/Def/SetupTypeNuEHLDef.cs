@@ -10,11 +10,8 @@ namespace Lorvolin.Bus.AdminConsole.AcDocument.Def
         /// </summary>
         /// <remarks>
         /// Each value is the literal id DataFileExADLv10x.LoadBinNx uses for the same offset and
-        /// index shape (the comment after a member is the offset of its first element). Found by
-        /// loading, with both classes, 19 files of the full size in which every byte holds one bit
-        /// of its own offset (block sums set), and rebuilding from the values read the offset of
-        /// every item and index: all 386 members match one ExADL id each, so none needed a value of
-        /// its own. A member added later that ExADL does not read takes a value from 2000 up, clear
+        /// index shape (the comment after a member is the offset of its first element). A member
+        /// that ExADL does not read takes a value from 2000 up, clear
         /// of every literal id the NxAdl and ExADL files use (20 to 1075).
         /// </remarks>
         public enum SetupDataNos
