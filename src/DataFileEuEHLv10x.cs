@@ -706,10 +706,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             int nRet;
 
             // ファイルバージョンチェック
-            nRet = CheckVerBin((UInt16)(*(UInt16*)((UInt64)pFileBuf + 4)));
+            nRet = CheckVerBin((*(UInt16*)((UInt64)pFileBuf + 4)));
             if (nRet != (int)EzException.ERR_SUCCESS) {
                 AppLog.WriteOld(string.Format("File Version Error!::{0:D} 0x{1:X2}", 3588
-                                , (UInt16)(*(UInt16*)((UInt64)pFileBuf + 4)))
+                                , (*(UInt16*)((UInt64)pFileBuf + 4)))
                 );
                 return nRet;	// ERROR
             }
@@ -771,14 +771,14 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
 			case (byte)SetupDevCode.RR_SOU_I_2:			// Internal-S占有SW
 			case (byte)SetupDevCode.SH_SOS_I:			// Internal-S監視点テーブル
 				// ファイルバージョンチェック
-                wVer = (UInt16)(*((UInt16*)((UInt64)pFileBuf + 4)));
+                wVer = (*((UInt16*)((UInt64)pFileBuf + 4)));
                 // Version and size are checked only when the file version is at least the software
                 // version. A file with a lower version is accepted here without any size check.
                 if (GetSoftwareVersion() <= wVer) {
                     nRet = CheckVerBinAll(wVer);
                     if (nRet != (int)EzException.ERR_SUCCESS) {
                         AppLog.WriteOld(string.Format("File Version Error!::{0:D} 0x{1:X2}", 3631
-                                        , (UInt16)(*(UInt16*)((UInt64)pFileBuf + 4)))
+                                        , (*(UInt16*)((UInt64)pFileBuf + 4)))
                         );
                         return nRet;    // ERROR
                     }

@@ -351,7 +351,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             wk = GetSoftwareVersion();
             ((ushort*)pDat)[4 / 2] = wk;
             ((short*)pDat)[6 / 2] = (short)((wk & 0xFF) + (wk >> 8));
-            return 3000;
+            return OK_CODE;
         }
         #endregion
 

@@ -35,7 +35,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             byte* p8;
 
             int nRet = base.LoadBinNx(pDat, nFileSize, propRec);
-            if (3000 != nRet)
+            if (SUCCESS != nRet)
             {
                 return nRet;
             }
@@ -62,7 +62,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 if (nSum != nWk)
                 {
                     AppLog.WriteOld(string.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 0x4E, nSum, nWk));
-                    return 3023;
+                    return E_SETUP_FILE_VALUE;
                 }
 
                 // The second added block spans 20 bytes from 122920, and its sum is stored at
@@ -72,7 +72,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 if (nSum != nWk)
                 {
                     AppLog.WriteOld(string.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 0x58, nSum, nWk));
-                    return 3023;
+                    return E_SETUP_FILE_VALUE;
                 }
             }
 
@@ -103,7 +103,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             strWk2 = this.GetStringUtf8((byte*)((long)(pDat) + 122920), 9);
             propRec.SetValue(1063, strWk2);
 
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             AcDocument.RecProperties propRec;
 
             int nRet = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
-            if (3000 != nRet)
+            if (SUCCESS != nRet)
             {
                 return nRet;
             }
@@ -183,7 +183,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     if (nSum != nWk)
                     {
                         AppLog.WriteOld(string.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 0x1F2, nSum, nWk));
-                        return 3023;
+                        return E_SETUP_FILE_VALUE;
                     }
 
                     nSum = SETUP_SumValue((byte*)((long)(pDat) + 122920), 20); // sDisplay.sMainMoni.bPassWord ～ sDisplay.sMainMoni.sExt.bDef[2];
@@ -191,7 +191,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     if (nSum != nWk)
                     {
                         AppLog.WriteOld(string.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 0x1FC, nSum, nWk));
-                        return 3023;
+                        return E_SETUP_FILE_VALUE;
                     }
                 }
 
@@ -303,7 +303,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 {
                     if (0 != propRec.GetString(
                         1062,
-                        *((byte*)p8), ref strData))
+                        *p8, ref strData))
                     { // 1062|sUserSetup.sLevel[0].bSnapShot⇔[3]
                         strData = string.Empty;
                     }
@@ -311,7 +311,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     // and into the index slot, which gives four separate rows with the same IDs.
                     bufProp = new RecStructData(
                         "sUserSetup.sLevel[" + nPos + "]" + ".bSnapShot",
-                        strData, 6010016, 6070017, 6070029, -1, nPos, -1, (int)0x07);
+                        strData, 6010016, 6070017, 6070029, -1, nPos, -1, 0x07);
                     recProp.Add(bufProp);
                     (bufProp as IDisposable)?.Dispose();
 
@@ -329,7 +329,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
             }
 
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -345,19 +345,19 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int nRet;
 
             nRet = this.CheckVerBin(*((ushort*)((long)(pFileBuf) + 4)));
-            if (3000 != nRet)
+            if (SUCCESS != nRet)
             {
                 AppLog.WriteOld(string.Format("File Version Error!::{0:D} 0x{1:X2}", 0x11B, *((ushort*)((long)(pFileBuf) + 4))));
                 return nRet;
             }
             nRet = this.CheckSizeBin(dwFileLen);
-            if (3000 != nRet)
+            if (SUCCESS != nRet)
             {
                 AppLog.WriteOld("Size Error!:" + 0x123);
                 return nRet;
             }
 
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -388,16 +388,16 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         protected override unsafe int SetupVerBin(void* pDat)
         {
             ushort dwVer;
-            short sub;
+            short verSum;
 
             dwVer = this.GetSoftwareVersion();                                 // 0xF9FD FCバージョン
             *((ushort*)((long)pDat + 4)) = dwVer;
             // The word at offset 6 holds the sum of the version's two bytes. For 0xF9FD, that is
             // 0xFD + 0xF9 = 0x1F6.
-            sub = (short)((dwVer & 0xFF) + (dwVer >> 8));
-            *((short*)((long)pDat + 6)) = sub;
+            verSum = (short)((dwVer & 0xFF) + (dwVer >> 8));
+            *((short*)((long)pDat + 6)) = verSum;
 
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -414,7 +414,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int sysVerUpNo; // システムバージョンアップ通番
             // The byte at offset 8 chooses how to validate. Only 0x16 to 0x19 are accepted, and
             // every other value gives 3014 with no version or size check.
-            sysVerUpNo = (int)(*(((byte*)pFileBuf) + 8));
+            sysVerUpNo = (int)(*(pFileBuf + 8));
             switch (sysVerUpNo)
             {
                 case 0x16:
@@ -428,21 +428,21 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     if (this.GetSoftwareVersion() <= version)
                     {
                         nRet = this.CheckVerBinAll(version);
-                        if (3000 != nRet)
+                        if (SUCCESS != nRet)
                         {
                             AppLog.WriteOld(string.Format("File Version Error!::{0:D} 0x{1:X2}", 0x16D, *((ushort*)((long)(pFileBuf) + 4))));
                             return nRet;
                         }
                         nRet = this.CheckSizeBinAll(dwFileLen);
-                        if (3000 != nRet)
+                        if (SUCCESS != nRet)
                         {
                             AppLog.WriteOld("Size Error!:" + 0x175);
                             return nRet;
                         }
                     }
-                    return 3000;
+                    return SUCCESS;
                 default:
-                    return 3014;
+                    return E_SETUP_FILE_TYPE;
             }
         }
 
@@ -459,7 +459,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 return base.CheckVerBinAll(fileVersion);
             }
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -475,7 +475,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {  // FCエリア＋122616
                 return base.CheckSizeBinAll(len);
             }
-            return 3000;
+            return SUCCESS;
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // The base loader runs first, so its checksums over the earlier layout are checked
             // before this extension is read.
             int nRet = base.LoadBinNx(pDat, nFileSize, propRec);
-            if (3000 != nRet)
+            if (SUCCESS != nRet)
             {
                 return nRet;
             }
@@ -46,7 +46,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             if (nSum != nWk)
             {
                 AppLog.WriteOld(string.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 0x4B, nSum, nWk));
-                return 3023;
+                return E_SETUP_FILE_VALUE;
             }
 
             // データ取得
@@ -62,7 +62,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             strWk = this.GetStringUtf8((byte*)((long)(pDat) + 122984), 0x21);
             propRec.SetValue(1069, strWk);      // 1069|sPortAuth.bPassword
 
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int nRet;
 
             nRet = base.SaveBinNx(pDat, nFileSize, propRec);
-            if (3000 != nRet)
+            if (SUCCESS != nRet)
             {
                 return nRet;
             }
@@ -120,7 +120,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             *((ushort*)((long)(pDat) + 122896)) = this.SETUP_SumValue((byte*)pDat, 122896); // SETUP122896バイト
             *((ushort*)((long)(pDat) + 123028)) = this.SETUP_SumValue((byte*)((long)(pDat) + 122944), 76); // SETUP76バイト
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             RecProperties propRec;
 
             int nRet = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
-            if (3000 != nRet)
+            if (SUCCESS != nRet)
             {
                 return nRet;
             }
@@ -183,7 +183,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     if (nSum != nWk)
                     {
                         AppLog.WriteOld(string.Format("CheckSum Error!:{0:D} [Sum:0x{1:X04}][File:0x{2:X04}]", 0x1B4, nSum, nWk));
-                        return 3023;
+                        return E_SETUP_FILE_VALUE;
                     }
                 }
                 // データ取得
@@ -245,7 +245,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
             }
 
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -259,19 +259,19 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int nRet;
 
             nRet = this.CheckVerBin(*((ushort*)((long)(pFileBuf) + 4)));
-            if (3000 != nRet)
+            if (SUCCESS != nRet)
             {
                 AppLog.WriteOld(string.Format("File Version Error!::{0:D} 0x{1:X2}", 0xDE, *((ushort*)((long)(pFileBuf) + 4))));
                 return nRet;
             }
             nRet = this.CheckSizeBin(dwFileLen);
-            if (3000 != nRet)
+            if (SUCCESS != nRet)
             {
                 AppLog.WriteOld("Size Error!:" + 0xE6);
                 return nRet;
             }
 
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -301,15 +301,15 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         protected override unsafe int SetupVerBin(void* pDat)
         {
             ushort dwVer;
-            short sub;
+            short verSum;
 
             dwVer = this.GetSoftwareVersion();                                 // 0xF9FC FCバージョン
             *((ushort*)((long)pDat + 4)) = dwVer;
             // For 0xF9FC, the stored byte sum is 0xFC + 0xF9 = 0x1F5.
-            sub = (short)((dwVer & 0xFF) + (dwVer >> 8));
-            *((short*)((long)pDat + 6)) = sub;
+            verSum = (short)((dwVer & 0xFF) + (dwVer >> 8));
+            *((short*)((long)pDat + 6)) = verSum;
 
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             ushort version;
 
             int sysVerUpNo; // システムバージョンアップ通番
-            sysVerUpNo = (int)(*(((byte*)pFileBuf) + 8));
+            sysVerUpNo = (int)(*(pFileBuf + 8));
             switch (sysVerUpNo)
             {
                 case 0x16:
@@ -337,21 +337,21 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     if (this.GetSoftwareVersion() <= version)
                     {
                         nRet = this.CheckVerBinAll(version);
-                        if (3000 != nRet)
+                        if (SUCCESS != nRet)
                         {
                             AppLog.WriteOld(string.Format("File Version Error!::{0:D} 0x{1:X2}", 0x130, *((ushort*)((long)(pFileBuf) + 4))));
                             return nRet;
                         }
                         nRet = this.CheckSizeBinAll(dwFileLen);
-                        if (3000 != nRet)
+                        if (SUCCESS != nRet)
                         {
                             AppLog.WriteOld("Size Error!:" + 0x138);
                             return nRet;
                         }
                     }
-                    return 3000;
+                    return SUCCESS;
                 default:
-                    return 3014;
+                    return E_SETUP_FILE_TYPE;
             }
         }
 
@@ -366,7 +366,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 return base.CheckVerBinAll(fileVersion);
             }
-            return 3000;
+            return SUCCESS;
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {  // FCエリア＋122616
                 return base.CheckSizeBinAll(len);
             }
-            return 3000;
+            return SUCCESS;
         }
     }
 }

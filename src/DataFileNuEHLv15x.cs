@@ -123,8 +123,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
                 while (nCount < 16);
 
-                *(ushort*)((byte*)pDat + 122896) = (ushort)SETUP_SumValue((byte*)pDat, (uint)122896);
-                *(ushort*)((byte*)pDat + 123060) = (ushort)SETUP_SumValue((byte*)pDat + 123032, 28);   //データサイズ
+                *(ushort*)((byte*)pDat + 122896) = SETUP_SumValue((byte*)pDat, (uint)122896);
+                *(ushort*)((byte*)pDat + 123060) = SETUP_SumValue((byte*)pDat + 123032, 28);   //データサイズ
             }
 
             return SUCCESS;
@@ -312,7 +312,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // Offset 4 holds the version and offset 6 the sum of its two bytes; e.g. 0x0102 gives
             // 0x0001 + 0x0002 = 0x0003.
             ushort nVer = GetSoftwareVersion();
-            *((ushort*)((byte*)pDat + 4)) = (ushort)nVer;
+            *((ushort*)((byte*)pDat + 4)) = nVer;
             *((ushort*)((byte*)pDat + 6)) = (ushort)((((nVer & 0xff) + (nVer >> 8))) & 0xffff);
 
             return SUCCESS;
