@@ -51,7 +51,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 do
                 {
-                    *(sbyte*)(buf + index) = (sbyte)~*(byte*)(buf + index);
+                    *(sbyte*)(buf + index) = (sbyte)~*(buf + index);
                     ++index;
                 } while (index < bufLen);
             }
@@ -99,13 +99,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             if (uiDataSize != 0)
             {
                 //繰り返し
-                uint datasize, tmpsize;
+                uint datasize;
                 do
                 {
                     if (uiDataSize > 0x8000) datasize = (uint)0x8000;
                     else datasize = uiDataSize;
-                    tmpsize = datasize;
-                    checksum += SETUP_getCksumBad(&dataPtr[adrInc], tmpsize);
+                    checksum += SETUP_getCksumBad(&dataPtr[adrInc], datasize);
 
                     uiDataSize -= datasize;
                     adrInc += datasize;

@@ -36,10 +36,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             // The base revision's fields are read first, so a failure there stops the load before
             // this revision's field is touched.
-            int nEnc = base.LoadBinNx(pDat, nFileSize, propRec);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.LoadBinNx(pDat, nFileSize, propRec);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             //sNWSetup.sNwSnmp.bSubNetOnly
@@ -65,10 +65,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             // The base revision writes its fields and its own checksum first, and this override
             // then changes the buffer after it.
-            int nEnc = base.SaveBinNx(pDat, nFileSize, propRec);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.SaveBinNx(pDat, nFileSize, propRec);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             System.Text.Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
@@ -102,10 +102,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // The base class adds its CSV rows first, so this revision's rows always follow the
             // older fields in the list.
             string strValue = null;
-            int nEnc = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             //sNWSetup.sNwSnmp.bSubNetOnly
@@ -229,13 +229,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             // This is the lenient check used for CSV export. It accepts older versions, and only
             // this revision or newer ones go through the chained version and size checks.
-            int nEnc;
+            int nRet;
             //NX
-            if (ConstantDataNx20V4x.FLAG_NX_CPS != *((sbyte*)(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_PRODUCT)))
+            if (ConstantDataNx20V4x.FLAG_NX_CPS != *(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_PRODUCT))
             {
                 // A file whose product flag does not mark it as this device family is rejected
                 // before any version or size is read.
-                return (3014);
+                return (DataFileCtrl.E_SETUP_FILE_TYPE);
             }
 
             //Version
@@ -249,8 +249,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
             
             //Check the version.
-            nEnc = CheckVerBinAll(uiVer);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            nRet = CheckVerBinAll(uiVer);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
                 AppLog.WriteOld(string.Format(
                                     null,
@@ -258,15 +258,15 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                                     199,//DataFileCtrlNx.cs
                                     *((ushort*)(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_VER))
                                     ));
-                return (nEnc);
+                return (nRet);
             }
 
             //Check the size.
-            nEnc = CheckSizeBinAll(dwFileLen);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            nRet = CheckSizeBinAll(dwFileLen);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
                 AppLog.WriteOld("Size Error!:" + 207);//DataFileCtrlNx.cs
-                return (nEnc);
+                return (nRet);
             }
 
             return (ConstantData.ReadFileSuccess);

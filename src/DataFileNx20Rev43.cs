@@ -36,10 +36,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             // Area 1 and the older fields are loaded first, and area 2 is checked only after they
             // have succeeded.
-            int nEnc = base.LoadBinNx(pDat, nFileSize, propRec);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.LoadBinNx(pDat, nFileSize, propRec);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             //sEventOnvif.bEveRecExtend
@@ -79,10 +79,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             // The base revision seals area 1 with its checksum first. Area 2 lies outside that
             // sum, so writing it afterwards leaves the area 1 checksum valid.
-            int nEnc = base.SaveBinNx(pDat, nFileSize, propRec);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.SaveBinNx(pDat, nFileSize, propRec);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             System.Text.Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
@@ -117,10 +117,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // The base CSV rows come first, so this field's row is appended after the fields of
             // the older revisions.
             string strValue = null;
-            int nEnc = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             //sEventOnvif.bEveRecExtend
@@ -257,13 +257,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             // This is the lenient validation for CSV export. Older versions pass, and the rest
             // must match one revision in the chain.
-            int nEnc;
+            int nRet;
             //NX
-            if (ConstantDataNx20V4x.FLAG_NX_CPS != *((sbyte*)(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_PRODUCT)))
+            if (ConstantDataNx20V4x.FLAG_NX_CPS != *(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_PRODUCT))
             {
                 // A file with a product flag from another device family is rejected before its
                 // version is read.
-                return (3014);
+                return (DataFileCtrl.E_SETUP_FILE_TYPE);
             }
 
             //Version
@@ -276,8 +276,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
             
             //Check the version.
-            nEnc = CheckVerBinAll(uiVer);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            nRet = CheckVerBinAll(uiVer);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
                 AppLog.WriteOld(string.Format(
                                     null,
@@ -285,15 +285,15 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                                     198,//DataFileCtrlNx.cs
                                     *((ushort*)(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_VER))
                                     ));
-                return (nEnc);
+                return (nRet);
             }
 
             //Check the size.
-            nEnc = CheckSizeBinAll(dwFileLen);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            nRet = CheckSizeBinAll(dwFileLen);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
                 AppLog.WriteOld("Size Error!:" + 206);//DataFileCtrlNx.cs
-                return (nEnc);
+                return (nRet);
             }
 
             return (ConstantData.ReadFileSuccess);

@@ -36,10 +36,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             // This repeats the area 2 check of its base class over the same 8 bytes, so the
             // checksum is verified twice on every load.
-            int nEnc = base.LoadBinNx(pDat, nFileSize, propRec);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.LoadBinNx(pDat, nFileSize, propRec);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             //sEventOnvif.bEveRecExtend
@@ -78,10 +78,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // The base class has already written area 2 and its checksum. This override writes the
             // same field and recomputes the checksum from the same bytes, so the result is
             // unchanged.
-            int nEnc = base.SaveBinNx(pDat, nFileSize, propRec);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.SaveBinNx(pDat, nFileSize, propRec);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             System.Text.Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
@@ -117,10 +117,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // event-field row from this revision's table, added after the row from the base
             // revision.
             string strValue = null;
-            int nEnc = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             //sEventOnvif.bEveRecExtend
@@ -253,12 +253,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         protected override unsafe int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
             // This is the lenient CSV validation. Older versions skip the size check entirely.
-            int nEnc;
+            int nRet;
             //NX
-            if (ConstantDataNx20V4x.FLAG_NX_CPS != *((sbyte*)(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_PRODUCT)))
+            if (ConstantDataNx20V4x.FLAG_NX_CPS != *(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_PRODUCT))
             {
                 // A foreign product flag is rejected before the version is read.
-                return (3014);
+                return (DataFileCtrl.E_SETUP_FILE_TYPE);
             }
 
             //Version
@@ -270,8 +270,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
             
             //Check the version.
-            nEnc = CheckVerBinAll(uiVer);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            nRet = CheckVerBinAll(uiVer);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
                 AppLog.WriteOld(string.Format(
                                     null,
@@ -279,15 +279,15 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                                     198,//DataFileCtrlNx.cs
                                     *((ushort*)(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_VER))
                                     ));
-                return (nEnc);
+                return (nRet);
             }
 
             //Check the size.
-            nEnc = CheckSizeBinAll(dwFileLen);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            nRet = CheckSizeBinAll(dwFileLen);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
                 AppLog.WriteOld("Size Error!:" + 206);//DataFileCtrlNx.cs
-                return (nEnc);
+                return (nRet);
             }
 
             return (ConstantData.ReadFileSuccess);

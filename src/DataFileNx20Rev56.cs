@@ -36,10 +36,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             // The base revisions load first, including both area 2 checks, before this revision's
             // field is read.
-            int nEnc = base.LoadBinNx(pDat, nFileSize, propRec);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.LoadBinNx(pDat, nFileSize, propRec);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             //sMaintenance.bSetupErrDetect
@@ -64,10 +64,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             // The base revisions write area 2 and area 1 first. The area 1 checksum is then
             // recomputed below because this field changes the summed range.
-            int nEnc = base.SaveBinNx(pDat, nFileSize, propRec);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.SaveBinNx(pDat, nFileSize, propRec);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             //Magic Code
@@ -95,10 +95,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             string strValue = null;
             // Base rows come first, so this row is appended last.
-            int nEnc = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            int nRet = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
-                return nEnc;
+                return nRet;
             }
 
             //sMaintenance.bSetupErrDetect
@@ -215,12 +215,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         protected override unsafe int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
             // This is the lenient CSV validation. Older versions pass without a size check.
-            int nEnc;
+            int nRet;
             //NX
-            if (ConstantDataNx20V4x.FLAG_NX_CPS != *((sbyte*)(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_PRODUCT)))
+            if (ConstantDataNx20V4x.FLAG_NX_CPS != *(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_PRODUCT))
             {
                 // A foreign product flag is rejected first.
-                return (3014);
+                return (DataFileCtrl.E_SETUP_FILE_TYPE);
             }
 
             //Version
@@ -232,8 +232,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
             
             //Check the version.
-            nEnc = CheckVerBinAll(uiVer);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            nRet = CheckVerBinAll(uiVer);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
                 AppLog.WriteOld(string.Format(
                                     null,
@@ -241,15 +241,15 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                                     292,//DataFileCtrlNx.cs
                                     *((ushort*)(((sbyte*)pFileBuf) + ConstantDataNx20V4x.OFFSET_CPSMEMORY_NX_VER))
                                     ));
-                return (nEnc);
+                return (nRet);
             }
 
             //Check the size.
-            nEnc = CheckSizeBinAll(dwFileLen);
-            if (ConstantData.ReadFileSuccess != nEnc)
+            nRet = CheckSizeBinAll(dwFileLen);
+            if (ConstantData.ReadFileSuccess != nRet)
             {
                 AppLog.WriteOld("Size Error!:" + 300);//DataFileCtrlNx.cs
-                return (nEnc);
+                return (nRet);
             }
 
             return (ConstantData.ReadFileSuccess);

@@ -117,10 +117,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             *((ushort*)((byte*)pDat + 0x1D2A8)) = DataFileNx.SETUP_SumValue((byte*)pDat + 0x1D29C, 12);
             //データ部のsum
             *((ushort*)((byte*)pDat + 0x1D298)) = DataFileNx.SETUP_SumValue((byte*)pDat, 119448);
-            // The block sum is written before the whole-data sum. 119448 bytes stop at 0x1D298,
-            // just below the total stored at 0x1D298, and they contain the block sum at 0x1D2A8 −
-            // 0x1D298 = 16 bytes... no: 0x1D298 = 119448, so the whole-data sum covers only bytes
-            // below 0x1D298. The block at 0x1D29C and its sum at 0x1D2A8 lie outside it.
+            // The block sum is written before the whole-data sum. 0x1D298 = 119448, so the
+            // whole-data sum covers only bytes below 0x1D298. The block at 0x1D29C and its sum at
+            // 0x1D2A8 lie outside it.
             return AcErrorCode.COMMON_NO_ERROR;
         }
 
@@ -264,7 +263,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         unsafe protected override int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
             //File ID
-            if (*((byte*)(pFileBuf + 8)) != DataFileNx.DATA_NX_FORMAT_CSV)
+            if (*(pFileBuf + 8) != DataFileNx.DATA_NX_FORMAT_CSV)
             {
                 return AcErrorCode.COMMON_NOT_SUPPORT;
             }

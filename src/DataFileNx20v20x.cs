@@ -88,7 +88,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 propRec.SetValue(991, i, byteFileName);
                 // The UTF-8 file name follows the raw name bytes in the same entry, read up to
                 // MAX_BU_USB_FILENAME bytes.
-                strVal = GetStringUtf8((byte*)((byte*)pDat + 0x1D2D4 + i * 0x144 + DataFileNx.MAX_BU_FILENAME), DataFileNx.MAX_BU_USB_FILENAME);
+                strVal = GetStringUtf8((byte*)pDat + 0x1D2D4 + i * 0x144 + DataFileNx.MAX_BU_FILENAME, DataFileNx.MAX_BU_USB_FILENAME);
                 propRec.SetValue(992, i, strVal);
             }
 
@@ -115,11 +115,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     byteFileName[j] = *((byte*)pDat + 0x1D5AC - DataFileNx.MAX_TL_STR + j + i * 0x88);
                 }
                 propRec.SetValue(998, i, byteFileName);
-                strVal = GetStringUtf8((byte*)((byte*)pDat + 0x1D5AC + i * 0x88), DataFileNx.MAX_TL_CAM_NAME);
+                strVal = GetStringUtf8((byte*)pDat + 0x1D5AC + i * 0x88, DataFileNx.MAX_TL_CAM_NAME);
                 propRec.SetValue(999, i, strVal);
                 // The second name starts 0x24 bytes into the entry; both names are MAX_TL_CAM_NAME
                 // bytes long.
-                strVal = GetStringUtf8((byte*)((byte*)pDat + 0x1D5AC + 0x24 + i * 0x88), DataFileNx.MAX_TL_CAM_NAME);
+                strVal = GetStringUtf8((byte*)pDat + 0x1D5AC + 0x24 + i * 0x88, DataFileNx.MAX_TL_CAM_NAME);
                 propRec.SetValue(1000, i, strVal);
             }
 
@@ -127,7 +127,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             propRec.SetValue(1001, *((byte*)pDat + 0x1D818));
             // The password text starts 4 bytes after the mode byte. It lies inside the 40-byte
             // range checked by the second sum.
-            strVal = GetStringUtf8((byte*)((byte*)pDat + 0x1D818 + 0x4), DataFileNx.MDI_HDD_PASSWARD_LENG);
+            strVal = GetStringUtf8((byte*)pDat + 0x1D818 + 0x4, DataFileNx.MDI_HDD_PASSWARD_LENG);
             propRec.SetValue(1002, strVal);
 
             return AcErrorCode.COMMON_NO_ERROR;
@@ -194,7 +194,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 // leaves the whole field unchanged.
                 if (byteFileName.Length > 0)
                 {
-                    pDes = (byte*)((byte*)(pDat) + 0x1D2D4 + i * 0x144 + DataFileNx.MAX_BU_FILENAME);
+                    pDes = (byte*)(pDat) + 0x1D2D4 + i * 0x144 + DataFileNx.MAX_BU_FILENAME;
                     for (j = 0; j < byteFileName.Length && j < DataFileNx.MAX_BU_USB_FILENAME; j++)
                     {
                         *((byte*)pDes + j) = byteFileName[j];
@@ -232,7 +232,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 byteFileName = e.GetBytes(strVal);
                 if (byteFileName.Length > 0)
                 {
-                    pDes = (byte*)((byte*)pDat + 0x1D5AC + i * 0x88);
+                    pDes = (byte*)pDat + 0x1D5AC + i * 0x88;
                     for (j = 0; j < byteFileName.Length && j < DataFileNx.MAX_TL_CAM_NAME; j++)
                     {
                         *((byte*)pDes + j) = byteFileName[j];
@@ -244,7 +244,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 byteFileName = e.GetBytes(strVal);
                 if (byteFileName.Length > 0)
                 {
-                    pDes = (byte*)((byte*)pDat + 0x1D5AC + 0x24 + i * 0x88);
+                    pDes = (byte*)pDat + 0x1D5AC + 0x24 + i * 0x88;
                     for (j = 0; j < byteFileName.Length && j < DataFileNx.MAX_TL_CAM_NAME; j++)
                     {
                         *((byte*)pDes + j) = byteFileName[j];
@@ -256,7 +256,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             //リモートビュワー
             propRec.GetValue(1001, ref val);
             // pDes stays pointing at 0x1D818 after this, and the final sum relies on it.
-            pDes = (byte*)((byte*)pDat + 0x1D818);
+            pDes = (byte*)pDat + 0x1D818;
             *((sbyte*)pDes) = (sbyte)val;
 
             propRec.GetValue(1002, ref strVal);
@@ -392,7 +392,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         unsafe protected override int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
             //File ID
-            if (*((byte*)(pFileBuf + 8)) != DataFileNx.DATA_NX_FORMAT_CSV)
+            if (*(pFileBuf + 8) != DataFileNx.DATA_NX_FORMAT_CSV)
             {
                 return AcErrorCode.COMMON_NOT_SUPPORT;
             }

@@ -23,9 +23,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int nRootCnt;
             byte* pbyIpAdr;
             int nIndex;
-            int nLuup1;
-            int nLuup2;
-            int nLuup3;
+            int nLoop1;
+            int nLoop2;
+            int nLoop3;
             byte* pbyCam;
             byte* pbyGateWay;
             byte* pbyNetMask;
@@ -68,46 +68,46 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             for (nIndex = 0; nIndex < 192; nIndex++)
             {
                 pbyCam = ((byte*)pDat + 421 + (376 * nIndex));
-                propRec.SetValue(1003, nIndex, *((byte*)pbyCam)); //bHttpAuth
+                propRec.SetValue(1003, nIndex, *pbyCam); //bHttpAuth
             }
 
             // Route n starts at 120900 + 16 * n. Its on/off byte is at +0, the IP at +4..7, the
             // mask at +8..11 and the gateway at +12..15. pbyRootBuf points at +4, which is why the
             // flag is read at -4.
             nRootCnt = 0;
-            pbyRootBuf = (byte*)((byte*)pDat + 120904);
+            pbyRootBuf = (byte*)pDat + 120904;
             // do/while with a fixed count, so exactly 20 routes are read whatever the property
             // record holds.
             do
             {
                 // The flag sits 4 bytes before the address. For route 0 it is at 120900, the first
                 // byte covered by the checksum.
-                propRec.SetValue(1004, nRootCnt, *((byte*)((byte*)pbyRootBuf - 4))); //bRootOnOff
+                propRec.SetValue(1004, nRootCnt, *(pbyRootBuf - 4)); //bRootOnOff
 
                 abyIpAdr = new byte[4];
-                for (nLuup1 = 0; nLuup1 < 4; nLuup1++)
+                for (nLoop1 = 0; nLoop1 < 4; nLoop1++)
                 {
-                    pbyIpAdr = ((byte*)pbyRootBuf + nLuup1);
-                    abyIpAdr[nLuup1] = (byte)(*pbyIpAdr);
+                    pbyIpAdr = (pbyRootBuf + nLoop1);
+                    abyIpAdr[nLoop1] = *pbyIpAdr;
                 }
                 propRec.SetValue(1005, nRootCnt, abyIpAdr); //bIpAdr
 
                 abyNetMask = new byte[4];
-                for (nLuup2 = 0; nLuup2 < 4; nLuup2++)
+                for (nLoop2 = 0; nLoop2 < 4; nLoop2++)
                 {
                     // The mask bytes follow the 4 IP bytes. For route 0 this is 120908..120911.
-                    pbyNetMask = ((byte*)pbyRootBuf + 4 + nLuup2);
-                    abyNetMask[nLuup2] = (byte)(*pbyNetMask);
+                    pbyNetMask = (pbyRootBuf + 4 + nLoop2);
+                    abyNetMask[nLoop2] = *pbyNetMask;
                 }
                 propRec.SetValue(1006, nRootCnt, abyNetMask); //bNetMask
 
                 abyGateWay = new byte[4];
-                for (nLuup3 = 0; nLuup3 < 4; nLuup3++)
+                for (nLoop3 = 0; nLoop3 < 4; nLoop3++)
                 {
                     // The gateway bytes follow the mask. For route 0 this is 120912..120915. The
-                    // last 4 bytes of each 16-byte record are not touched here.
-                    pbyGateWay = ((byte*)pbyRootBuf + 8 + nLuup3);
-                    abyGateWay[nLuup3] = (byte)(*pbyGateWay);
+                    // three bytes after each record's flag byte are not touched here.
+                    pbyGateWay = (pbyRootBuf + 8 + nLoop3);
+                    abyGateWay[nLoop3] = *pbyGateWay;
                 }
                 propRec.SetValue(1007, nRootCnt, abyGateWay); //bGateWay
 
@@ -131,9 +131,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int nRootCnt;
             byte* pbyIpAdr;
             int nIndex;
-            int nLuup1;
-            int nLuup2;
-            int nLuup3;
+            int nLoop1;
+            int nLoop2;
+            int nLoop3;
             byte* pbyCam;
             byte* pbyGateWay;
             byte* pbyNetMask;
@@ -165,13 +165,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
 
             nRootCnt = 0;
-            pbyRootBuf = (byte*)((byte*)pDat + 120904);
+            pbyRootBuf = (byte*)pDat + 120904;
             do
             {
                 // dat1 is reused for every field. Its value is whatever GetValue leaves in it for
                 // this key.
                 propRec.GetValue(1004, nRootCnt, ref dat1); //bRootOnOff
-                *((byte*)((byte*)pbyRootBuf - 4)) = (byte)((sbyte)dat1);
+                *(pbyRootBuf - 4) = (byte)((sbyte)dat1);
 
                 abyIpAdr = new byte[4];
 
@@ -179,10 +179,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 // comes back. The copy reads indices 0..3.
                 propRec.GetValue(1005, nRootCnt, ref abyIpAdr); //bIpAdr
 
-                for (nLuup1 = 0; nLuup1 < 4; nLuup1++)
+                for (nLoop1 = 0; nLoop1 < 4; nLoop1++)
                 {
-                    pbyIpAdr = ((byte*)pbyRootBuf + nLuup1);
-                    (*pbyIpAdr) = abyIpAdr[nLuup1];
+                    pbyIpAdr = (pbyRootBuf + nLoop1);
+                    (*pbyIpAdr) = abyIpAdr[nLoop1];
                 }
                 // The reference is dropped only after the copy, so each route gets a new array.
                 abyIpAdr = null;
@@ -192,10 +192,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
                 propRec.GetValue(1006, nRootCnt, ref abyNetMask); //bNetMask
 
-                for (nLuup2 = 0; nLuup2 < 4; nLuup2++)
+                for (nLoop2 = 0; nLoop2 < 4; nLoop2++)
                 {
-                    pbyNetMask = ((byte*)pbyRootBuf + 4 + nLuup2);
-                    (*pbyNetMask) = abyNetMask[nLuup2];
+                    pbyNetMask = (pbyRootBuf + 4 + nLoop2);
+                    (*pbyNetMask) = abyNetMask[nLoop2];
                 }
                 abyNetMask = null;
 
@@ -204,10 +204,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
                 propRec.GetValue(1007, nRootCnt, ref abyGateWay); //bGateWay
 
-                for (nLuup3 = 0; nLuup3 < 4; nLuup3++)
+                for (nLoop3 = 0; nLoop3 < 4; nLoop3++)
                 {
-                    pbyGateWay = ((byte*)pbyRootBuf + 8 + nLuup3);
-                    (*pbyGateWay) = abyGateWay[nLuup3];
+                    pbyGateWay = (pbyRootBuf + 8 + nLoop3);
+                    (*pbyGateWay) = abyGateWay[nLoop3];
                 }
                 abyGateWay = null;
 
@@ -236,7 +236,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             byte* pbyIpAdr;
 
             int nIndex;
-            int nLuup2;
+            int nLoop2;
             int luup;
 
             byte* pbyCam;
@@ -285,7 +285,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     pbyCam = ((byte*)pDat + 421 + (376 * nIndex));
                     // A non-zero return from GetString means there is no label for the byte, and
                     // the row is then written with an empty value.
-                    luup = tempPropRec.GetString(1003, *((byte*)pbyCam), ref data);
+                    luup = tempPropRec.GetString(1003, *pbyCam, ref data);
 
                     if (luup != 0)
                         data = string.Empty;
@@ -310,13 +310,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
 
                 nRootCnt = 0;
-                pbyRootBuf = (byte*)((byte*)pDat + 120904);
+                pbyRootBuf = (byte*)pDat + 120904;
                 do
                 {
                     RecStructData rootRec;
 
                     // The route flag is read 4 bytes before the IP address, as in LoadBinNx.
-                    luup = tempPropRec.GetString(1004, *((byte*)((byte*)pbyRootBuf - 4))
+                    luup = tempPropRec.GetString(1004, *(pbyRootBuf - 4)
                                              , ref data); //bRootOnOff
 
                     if (luup != 0)
@@ -333,11 +333,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
                     // data is reset because it still holds the label from the on/off row.
                     data = string.Empty;
-                    for (nLuup2 = 0; nLuup2 < 4; nLuup2++)
+                    for (nLoop2 = 0; nLoop2 < 4; nLoop2++)
                     {
-                        pbyIpAdr = ((byte*)pbyRootBuf + nLuup2);
+                        pbyIpAdr = (pbyRootBuf + nLoop2);
                         data = data + (((int)*(pbyIpAdr)).ToString());
-                        if (nLuup2 < 3) data = data + ".";
+                        if (nLoop2 < 3) data = data + ".";
                     }
 
                     rootRec = new RecStructData("sStaticRoot.sRoot[" + nRootCnt + "].bIpAdr"
@@ -352,7 +352,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     data = string.Empty;
                     for (luup = 0; luup < 4; luup++)
                     {
-                        pbyNetMask = ((byte*)pbyRootBuf + 4 + luup);
+                        pbyNetMask = (pbyRootBuf + 4 + luup);
                         data = data + (((int)*(pbyNetMask)).ToString());
                         if (luup < 3) data = data + ".";
                     }
@@ -372,7 +372,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     {
                         // This reuses the mask pointer, but the +8 offset makes these the gateway
                         // bytes.
-                        pbyNetMask = ((byte*)pbyRootBuf + 8 + luup);
+                        pbyNetMask = (pbyRootBuf + 8 + luup);
                         data = data + (((int)*(pbyNetMask)).ToString());
                         if (luup < 3) data = data + ".";
                     }
@@ -455,7 +455,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             int nResult;
 
-            if (*((byte*)pFileBuf + 8) != 18) //systemcode
+            if (*(pFileBuf + 8) != 18) //systemcode
             {
                 return MODULE_RTN_E.E_FileIO_Setup_SysTemCode_DoNotMatch;
             }

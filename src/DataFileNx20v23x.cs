@@ -88,7 +88,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
 
             // A single byte shared by all users, stored at index 0.
-            propRec.SetValue(1010, 0, *((byte*)((byte*)pDat + 114715)));
+            propRec.SetValue(1010, 0, *((byte*)pDat + 114715));
             //Admin画面 変更可能モードが User  Administrator かの設定 for all user
 
             return MODULE_RTN_E.E_success;
@@ -175,9 +175,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             int intbuf;
 
-            int nLuup1;
-            int nLuup2;
-            int luup;
+            int nLoop1;
+            int nLoop2;
+            int nStrResult;
 
             int nResult = base.LoadBinCsvNx(pDat, nFileSize, ref recProp, model);
 
@@ -209,63 +209,63 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
                 // A label row for each user's mode byte, using the same 76-byte stride as
                 // LoadBinNx.
-                for (nLuup1 = 0; nLuup1 < 32; nLuup1++)
+                for (nLoop1 = 0; nLoop1 < 32; nLoop1++)
                 {
-                    luup = tempPropRec.GetString(1008
-                                             , *(((byte*)pDat + 114791 + (nLuup1 * 76)))
+                    nStrResult = tempPropRec.GetString(1008
+                                             , *(((byte*)pDat + 114791 + (nLoop1 * 76)))
                                              , ref data); //Admin画面 変更可能モードが User  Administrator かの設定
 
-                    if (luup != 0)
+                    if (nStrResult != 0)
                         data = string.Empty;
 
                     RecStructData temprec = null;
-                    temprec = new RecStructData("pBinDat->sUserSetup.sAddUsr[" + nLuup1 + "].bCamParMode"
+                    temprec = new RecStructData("pBinDat->sUserSetup.sAddUsr[" + nLoop1 + "].bCamParMode"
                                                                                      , data
                                                                                      , 6010016
                                                                                      , 6070001
                                                                                      , 6070121
                                                                                      , -1
-                                                                                     , nLuup1, -1
+                                                                                     , nLoop1, -1
                                                                                      , 1);
                     recProp.Add(temprec);
 
                     temprec.Dispose();
                 }
 
-                for (nLuup1 = 0; nLuup1 < 32; nLuup1++) //Admin画面 変更可能モードが User  Administrator かの設定
+                for (nLoop1 = 0; nLoop1 < 32; nLoop1++) //Admin画面 変更可能モードが User  Administrator かの設定
                 {
-                    for (nLuup2 = 0; nLuup2 < 32; nLuup2++)
+                    for (nLoop2 = 0; nLoop2 < 32; nLoop2++)
                     {
                         // These rows hold the raw flag and value bytes as decimal numbers, not the
                         // three-state value used by the property record.
-                        intbuf = *((byte*)pDat + 121224 + (nLuup1 * 32 * 4) + (nLuup2 * 4));
+                        intbuf = *((byte*)pDat + 121224 + (nLoop1 * 32 * 4) + (nLoop2 * 4));
 
                         data = intbuf + string.Empty;
 
-                        RecStructData temprec0 = new RecStructData("pBinDat->sCamPartition.sUsr[" + nLuup1 + "].sCam[" + nLuup2 + "].bDisp"
+                        RecStructData temprec0 = new RecStructData("pBinDat->sCamPartition.sUsr[" + nLoop1 + "].sCam[" + nLoop2 + "].bDisp"
                                                                                         , data
                                                                                         , 6070121
                                                                                         , 6070123
                                                                                         , 6070126
                                                                                         , -1
-                                                                                        , nLuup1, nLuup2
+                                                                                        , nLoop1, nLoop2
                                                                                         , 1
                                                                                         , 1);
                         recProp.Add(temprec0);
 
                         temprec0.Dispose();
 
-                        intbuf = *((byte*)pDat + 121224 + (nLuup1 * 32 * 4) + (nLuup2 * 4) + 1);
+                        intbuf = *((byte*)pDat + 121224 + (nLoop1 * 32 * 4) + (nLoop2 * 4) + 1);
 
                         data = intbuf + string.Empty;
 
-                        RecStructData temprec = new RecStructData("pBinDat->sCamPartition.sUsr[" + nLuup1 + "].sCam[" + nLuup2 + "].bCtrl"
+                        RecStructData temprec = new RecStructData("pBinDat->sCamPartition.sUsr[" + nLoop1 + "].sCam[" + nLoop2 + "].bCtrl"
                                                                                         , data
                                                                                         , 6070121
                                                                                         , 6070123
                                                                                         , 6060078
                                                                                         , -1
-                                                                                        , nLuup1, nLuup2
+                                                                                        , nLoop1, nLoop2
                                                                                         , 1
                                                                                         , 1);
                         recProp.Add(temprec);
@@ -276,10 +276,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
 
                 // Reads the shared byte at 114715 and writes it as the admin row with index 0.
-                luup = tempPropRec.GetString(1010, *((byte*)((byte*)pDat + 114715))
+                nStrResult = tempPropRec.GetString(1010, *((byte*)pDat + 114715)
                                          , ref data); //Admin画面 変更可能モードが User  Administrator かの設定
 
-                if (luup != 0)
+                if (nStrResult != 0)
                     data = string.Empty;
 
                 RecStructData adminRec = new RecStructData("pBinDat->sUserSetup.sAddAdmin[" + 0 + "].bCamParMode"
@@ -356,7 +356,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             int nResult;
 
-            if (*((byte*)pFileBuf + 8) != 18) //systemcode
+            if (*(pFileBuf + 8) != 18) //systemcode
             {
                 return MODULE_RTN_E.E_FileIO_Setup_SysTemCode_DoNotMatch;
             }

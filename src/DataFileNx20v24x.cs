@@ -41,9 +41,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return MODULE_RTN_E.E_FileIO_SetupBin_CheckSum_InvalidFile;
             }
 
-            propRec.SetValue(1012, (int)(*((byte*)((byte*)pDat + 125324))));
-            propRec.SetValue(1013, (int)(*((byte*)((byte*)pDat + 103925))));
-            propRec.SetValue(1014, (int)(*((byte*)((byte*)pDat + 101991))));
+            propRec.SetValue(1012, (int)(*((byte*)pDat + 125324)));
+            propRec.SetValue(1013, (int)(*((byte*)pDat + 103925)));
+            propRec.SetValue(1014, (int)(*((byte*)pDat + 101991)));
 
             return MODULE_RTN_E.E_success;
         }
@@ -122,7 +122,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     return MODULE_RTN_E.E_FileIO_SetupBin_CheckSum_InvalidFile;
                 }
 
-                if (tempPropRec.GetString(1012, *((byte*)((byte*)pDat + 125324))
+                if (tempPropRec.GetString(1012, *((byte*)pDat + 125324)
                                          , ref data) != 0)
                     data = string.Empty;
                 recProp.Add(tempRec = new RecStructData("sEevntComExt.bEmgAudio", data
@@ -132,7 +132,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                                                     , -1, -1, -1));
                 tempRec.Dispose();
 
-                if (tempPropRec.GetString(1013, *((byte*)((byte*)pDat + 103925))
+                if (tempPropRec.GetString(1013, *((byte*)pDat + 103925)
                                          , ref data) != 0)
                     data = string.Empty;
                 recProp.Add(tempRec = new RecStructData("sDisplay.sMainMoni.sExt.bNoFitModeFull", data
@@ -142,7 +142,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                                         , -1, -1, -1));
                 tempRec.Dispose();
 
-                if (tempPropRec.GetString(1014, *((byte*)((byte*)pDat + 101991))
+                if (tempPropRec.GetString(1014, *((byte*)pDat + 101991)
                                          , ref data) != 0)
                     data = string.Empty;
                 recProp.Add(tempRec = new RecStructData("sRecEvent.sFaceAlmSetup.bHighQuality", data
@@ -209,7 +209,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         {
             int nResult;
 
-            if (*((byte*)pFileBuf + 8) != 18) //systemcode
+            if (*(pFileBuf + 8) != 18) //systemcode
             {
                 return MODULE_RTN_E.E_FileIO_Setup_SysTemCode_DoNotMatch;
             }

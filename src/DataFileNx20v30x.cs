@@ -36,7 +36,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             System.UInt16 verSum;
             System.UInt16 verOrg;
-            verSum = SETUP_SumValue((byte*)((byte*)pDat+125336), 8);
+            verSum = SETUP_SumValue((byte*)pDat+125336, 8);
             verOrg = *(System.UInt16*)((byte*)pDat+125344);
             if (verSum != verOrg)
             {
@@ -54,7 +54,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 *((byte*)pDat + 125336));
             for (int nCnt = 0; nCnt < 192; nCnt++)
             {
-                byte* pSrc = (byte*)((byte*)pDat+422+(376*nCnt));
+                byte* pSrc = (byte*)pDat+422+(376*nCnt);
                 propRec.SetValue((int)StructId.LSID_Index,
                     nCnt, *(pSrc));
             }
@@ -86,12 +86,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int work = 0;
             propRec.GetValue((int)StructId.LSID_True,
                 ref work);
-            *((byte*)((byte*)pDat+125336)) = (byte)work;
+            *((byte*)pDat+125336) = (byte)work;
 
             // 新規項目 QSUP-209 Start
             for (int nCnt = 0; nCnt < 192; nCnt++)
             {
-                byte* pSrc = (byte*)((byte*)pDat+422+(376*nCnt));
+                byte* pSrc = (byte*)pDat+422+(376*nCnt);
                 propRec.GetValue((int)StructId.LSID_Index,
                     nCnt, ref work);
                 *(pSrc) = (byte)work;
@@ -99,7 +99,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // 新規項目 QSUP-209 End
 
             *((ushort*)((byte*)pDat+125344)) =
-                SETUP_SumValue((byte*)((byte*)pDat+125336), 8);
+                SETUP_SumValue((byte*)pDat+125336, 8);
 
             *((ushort*)((byte*)pDat+119448)) =
                 SETUP_SumValue((byte*)pDat, 119448);
@@ -134,7 +134,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 {
                     System.UInt16 verSum;
                     System.UInt16 verOrg;
-                    verSum = SETUP_SumValue((byte*)((byte*)pDat+125336), 8);
+                    verSum = SETUP_SumValue((byte*)pDat+125336, 8);
                     verOrg = *(System.UInt16*)((byte*)pDat+125344);
                     if (verSum != verOrg)
                     {
@@ -175,7 +175,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         override protected unsafe int ValidSetupFileBin(byte* pFileBuf, int dwFileLen)
         {
             // バージョン判定(LE処理)
-            var checkVer = CheckVerBin(*(ushort*)((byte*)pFileBuf+4));
+            var checkVer = CheckVerBin(*(ushort*)(pFileBuf+4));
             if (Ac.ERR_SUCCESS != checkVer)
             {
                 AppLog.WriteOld(string.Format(
@@ -234,12 +234,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         override protected unsafe int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
             // データ種別判定
-            if (KIND_STORE != *(byte*)((byte*)pFileBuf+8))
+            if (KIND_STORE != *(pFileBuf+8))
             {
                 return Ac.ERR_INPUT_FILE_NOTSUPPORT_ERROR;
             }
 
-            ushort ver = *(ushort*)((byte*)pFileBuf+4);
+            ushort ver = *(ushort*)(pFileBuf+4);
             if (ver < GetSoftwareVersion())
             {
             }

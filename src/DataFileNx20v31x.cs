@@ -37,7 +37,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // check sum
             ushort verSum;
             ushort verOrg;
-            verSum = SETUP_SumValue((byte*)((byte*)pDat+125348), 80);
+            verSum = SETUP_SumValue((byte*)pDat+125348, 80);
             verOrg = *(ushort*)((byte*)pDat+125428);
             if (verSum != verOrg)
             {
@@ -97,7 +97,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             work = 0;
             int copyLen = FitUtf8Length(data, 33);
             {
-                byte* pSrc = (byte*)((byte*)pDat+125356);
+                byte* pSrc = (byte*)pDat+125356;
                 for (work = 0 ; work < 33 ; work++)
                 {
                     *pSrc = (work < copyLen) ? data[work] : (byte)0;
@@ -112,7 +112,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int i = 0;
             copyLen = FitUtf8Length(data, 33);
             {
-                byte* pSrc = (byte*)((byte*)pDat+125392);
+                byte* pSrc = (byte*)pDat+125392;
                 for (i = 0 ; i < 33 ; i++)
                 {
                     *pSrc = (i < copyLen) ? data[i] : (byte)0;
@@ -121,7 +121,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
 
             *((ushort*)((byte*)pDat+125428)) =
-                SETUP_SumValue((byte*)((byte*)pDat+125348), 80);
+                SETUP_SumValue((byte*)pDat+125348, 80);
 
             return Ac.ERR_SUCCESS;
         }
@@ -144,7 +144,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 {
                     ushort verSum;
                     ushort verOrg;
-                    verSum = SETUP_SumValue((byte*)((byte*)pDat+125348), 80);
+                    verSum = SETUP_SumValue((byte*)pDat+125348, 80);
                     verOrg = *(ushort*)((byte*)pDat+125428);
                     if (verSum != verOrg)
                     {
@@ -247,7 +247,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         override protected unsafe int ValidSetupFileBin(byte* pFileBuf, int dwFileLen)
         {
             // バージョン判定(LE処理)
-            var checkVer = CheckVerBin(*(ushort*)((byte*)pFileBuf+4));
+            var checkVer = CheckVerBin(*(ushort*)(pFileBuf+4));
             if (Ac.ERR_SUCCESS != checkVer)
             {
                 AppLog.WriteOld(string.Format(
@@ -306,12 +306,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         override protected unsafe int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
             // データ種別判定
-            if (KIND_STORE != *(byte*)((byte*)pFileBuf+8))
+            if (KIND_STORE != *(pFileBuf+8))
             {
                 return Ac.ERR_INPUT_FILE_NOTSUPPORT_ERROR;
             }
 
-            ushort ver = *(ushort*)((byte*)pFileBuf+4);
+            ushort ver = *(ushort*)(pFileBuf+4);
             if (ver < GetSoftwareVersion())
             {
             }

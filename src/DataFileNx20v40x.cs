@@ -36,7 +36,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             System.UInt16 verSum;
             System.UInt16 verOrg;
-            verSum = SETUP_SumValue((byte*)((byte*)pDat+125432), 448);
+            verSum = SETUP_SumValue((byte*)pDat+125432, 448);
             verOrg = *(System.UInt16*)((byte*)pDat+125880);
             if (verSum != verOrg)
             {
@@ -51,7 +51,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             /* privacy_rec_headertime */
            for (int nCnt = 0; nCnt < 192; nCnt ++)
             {
-                byte* pSrc = (byte*)((byte*)pDat+457+(376*nCnt)-34);
+                byte* pSrc = (byte*)pDat+457+(376*nCnt)-34;
                 propRec.SetValue((int)StructId.LSID_TIndex_CamSet,
                     nCnt, *(pSrc));
             }
@@ -59,7 +59,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             /* privacy_rec_headertime */
             for (int nCnt = 0; nCnt < 192; nCnt ++)
             {
-                byte* pSrc = (byte*)((byte*)pDat+457+(376*nCnt));
+                byte* pSrc = (byte*)pDat+457+(376*nCnt);
                 propRec.SetValue((int)StructId.LSID_TIndex_CompPairCH,
                     nCnt, *(pSrc));
             }
@@ -71,12 +71,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             /* alarm */
             for (int nCnt = 0; nCnt < 8; nCnt ++)
             {
-                byte* pSrc = (byte*)((byte*)pDat+125484+(56*nCnt)-52);
+                byte* pSrc = (byte*)pDat+125484+(56*nCnt)-52;
                 string work = GetStringUtf8(pSrc, 49);
                 propRec.SetValue((int)StructId.LSID_TIndex_AlarmSet,
                     nCnt, work);
 
-                pSrc = (byte*)((byte*)pDat+125484+(56*nCnt));
+                pSrc = (byte*)pDat+125484+(56*nCnt);
                 propRec.SetValue((int)StructId.LSID_TIndex_AlarmSetShort,
                     nCnt, *((ushort*)pSrc));
             }
@@ -114,7 +114,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             /* privacy_rec_headertime */
             for (int nCnt = 0; nCnt < 192; nCnt ++)
             {
-                byte* pSrc = (byte*)((byte*)pDat+457+(376*nCnt)-34);
+                byte* pSrc = (byte*)pDat+457+(376*nCnt)-34;
                 propRec.GetValue((int)StructId.LSID_TIndex_CamSet,
                     nCnt, ref work);
                 *(pSrc) = (byte)work;
@@ -123,7 +123,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             /* privacy_rec_headertime */
             for (int nCnt = 0; nCnt < 192; nCnt ++)
             {
-                byte* pSrc = (byte*)((byte*)pDat+457+(376*nCnt));
+                byte* pSrc = (byte*)pDat+457+(376*nCnt);
                 propRec.GetValue((int)StructId.LSID_TIndex_CompPairCH,
                     nCnt, ref work);
                 *(pSrc) = (byte)work;
@@ -132,12 +132,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             /* m_nViewCamera */
             propRec.GetValue((int)StructId.LSID_Swb_AddMod,
                 ref work);
-            *((byte*)((byte*)pDat+76626)) = (byte)work;
+            *((byte*)pDat+76626) = (byte)work;
 
             /* alarm */
             for (int nCnt = 0; nCnt < 8; nCnt ++)
             {
-                byte* pSrc = (byte*)((byte*)pDat+125484+(56*nCnt)-52);
+                byte* pSrc = (byte*)pDat+125484+(56*nCnt)-52;
                 string str = null;
                 propRec.GetValue((int)StructId.LSID_TIndex_AlarmSet,
                     nCnt, ref str);
@@ -154,7 +154,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     }
                 }
 
-                pSrc = (byte*)((byte*)pDat+125484+(56*nCnt));
+                pSrc = (byte*)pDat+125484+(56*nCnt);
                 propRec.GetValue((int)StructId.LSID_TIndex_AlarmSetShort,
                     nCnt, ref work);
                 *((short*)pSrc) = (short)work;
@@ -166,7 +166,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 SETUP_SumValue((byte*)pDat, 119448);
 
             *((ushort*)((byte*)pDat+125880)) =
-                SETUP_SumValue((byte*)((byte*)pDat+125432), 448);
+                SETUP_SumValue((byte*)pDat+125432, 448);
 
             return Ac.ERR_SUCCESS;
         }
@@ -197,7 +197,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 {
                     System.UInt16 verSum;
                     System.UInt16 verOrg;
-                    verSum = SETUP_SumValue((byte*)((byte*)pDat+125432), 448);
+                    verSum = SETUP_SumValue((byte*)pDat+125432, 448);
                     verOrg = *(System.UInt16*)((byte*)pDat+125880);
                     if (verSum != verOrg)
                     {
@@ -302,7 +302,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         override protected unsafe int ValidSetupFileBin(byte* pFileBuf, int dwFileLen)
         {
             // バージョン判定
-            var checkVer = CheckVerBin(*(ushort*)((byte*)pFileBuf+4));
+            var checkVer = CheckVerBin(*(ushort*)(pFileBuf+4));
             if (Ac.ERR_SUCCESS != checkVer)
             {
                 AppLog.WriteOld(string.Format(
@@ -361,12 +361,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         override protected unsafe int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
             // データ種別判定
-            if (KIND_STORE != *(byte*)((byte*)pFileBuf+8))
+            if (KIND_STORE != *(pFileBuf+8))
             {
                 return Ac.ERR_INPUT_FILE_NOTSUPPORT_ERROR;
             }
 
-            ushort ver = *(ushort*)((byte*)pFileBuf+4);
+            ushort ver = *(ushort*)(pFileBuf+4);
             if (ver < GetSoftwareVersion())
             {
             }

@@ -37,7 +37,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // check sum
             System.UInt16 verSum;
             System.UInt16 verOrg;
-            verSum = SETUP_SumValue((byte*)((byte*)pDat+125884), 8);
+            verSum = SETUP_SumValue((byte*)pDat+125884, 8);
             verOrg = *(System.UInt16*)((byte*)pDat+125892);
             if (verSum != verOrg)
             {
@@ -80,19 +80,19 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int work = 0;
             propRec.GetValue((int)StructId.LSID_PoeSupErrDetect,
                 ref work);
-            *((byte*)((byte*)pDat+119405)) = (byte)work;
+            *((byte*)pDat+119405) = (byte)work;
             for (int nCnt = 0; nCnt < 8; nCnt ++)
             {
                 propRec.GetValue((int)StructId.LSID_SecPc_versions,
                     nCnt, ref work);
-                *((byte*)((byte*)pDat+125884+nCnt)) = (byte)work;
+                *((byte*)pDat+125884+nCnt) = (byte)work;
             }
 
             *((ushort*)((byte*)pDat+119448)) =
                 SETUP_SumValue((byte*)pDat, 119448);
 
             *((ushort*)((byte*)pDat+125892)) =
-                SETUP_SumValue((byte*)((byte*)pDat+125884), 8);
+                SETUP_SumValue((byte*)pDat+125884, 8);
 
             return Ac.ERR_SUCCESS;
         }
@@ -123,7 +123,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 {
                     ushort verSum;
                     ushort verOrg;
-                    verSum = SETUP_SumValue((byte*)((byte*)pDat+125884), 8);
+                    verSum = SETUP_SumValue((byte*)pDat+125884, 8);
                     verOrg = *(ushort*)((byte*)pDat+125892);
                     if (verSum != verOrg)
                     {
@@ -194,7 +194,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         override protected unsafe int ValidSetupFileBin(byte* pFileBuf, int dwFileLen)
         {
             // バージョン判定(LE処理)
-            var checkVer = CheckVerBin(*(ushort*)((byte*)pFileBuf+4));
+            var checkVer = CheckVerBin(*(ushort*)(pFileBuf+4));
             if (Ac.ERR_SUCCESS != checkVer)
             {
                 AppLog.WriteOld(string.Format(
@@ -253,12 +253,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         override protected unsafe int ValidSetupFileBinCsv(byte* pFileBuf, int dwFileLen)
         {
             // データ種別判定
-            if (KIND_STORE != *(byte*)((byte*)pFileBuf+8))
+            if (KIND_STORE != *(pFileBuf+8))
             {
                 return Ac.ERR_INPUT_FILE_NOTSUPPORT_ERROR;
             }
 
-            ushort ver = *(ushort*)((byte*)pFileBuf+4);
+            ushort ver = *(ushort*)(pFileBuf+4);
             if (ver < GetSoftwareVersion())
             {
             }
