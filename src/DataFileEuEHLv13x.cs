@@ -366,9 +366,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             int   chkVal;                             //チェック値
             switch (*(pFileBuf + 8))                        //機種IDチェック
             {
-                case 26:               // 通常データ
-                case 27:               // 通常データ
-                case 28:               // 通常データ
+                case (byte)SetupDevCode.RR_SOU_I:               // 通常データ
+                case (byte)SetupDevCode.RR_SOU_I_2:               // 通常データ
+                case (byte)SetupDevCode.SH_SOS_I:               // 通常データ
                     {
                         ushort  fileVer = ((ushort*)pFileBuf)[4 / 2];
                         // Version and size are checked only when the file's version is at or above

@@ -302,9 +302,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             //ファイル種類の判別
             switch (*(pFileBuf + 8))              //機種IDチェック
             {
-                case 26:               // 通常データ
-                case 27:               // 通常データ
-                case 28:               // 通常データ
+                case (byte)SetupDevCode.RR_SOU_I:               // 通常データ
+                case (byte)SetupDevCode.RR_SOU_I_2:               // 通常データ
+                case (byte)SetupDevCode.SH_SOS_I:               // 通常データ
                     {
                         int     chkVal;                       //チェック値
                         ushort  fileVer;                       //ファイルバージョン
