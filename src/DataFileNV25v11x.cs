@@ -17,7 +17,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nResult;
             }
 
-
             // Bytes from offset 103256 onward come after the parent's layout and are read into the
             // record set without range checks.
             propRec.SetValue(762, *((byte*)pDat + 103256));

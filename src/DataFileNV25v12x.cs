@@ -16,7 +16,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nResult;
             }
 
-
             // Seven single bytes at 103304..103310.
             var val = 0;
             int outVal;

@@ -18,7 +18,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nResult;
             }
 
-
             int outVal;
             propRec.GetValue(280, out outVal);
             var pTmp = ((sbyte*)(pDat)) + 133916;

@@ -17,7 +17,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nResult;
             }
 
-
             return (int)FileReturn.ResultCode.SetupVerSame;
         }
 

@@ -16,7 +16,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nResult;
             }
 
-
             // These offsets run from the parent's 103256-byte length up to 103299.
             propRec.SetValue(762, *((byte*)pDat + 103256));
             propRec.SetValue(763, *((byte*)pDat + 103257));

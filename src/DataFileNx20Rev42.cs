@@ -71,8 +71,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nRet;
             }
 
-            System.Text.Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
-
             //sNWSetup.sNwSnmp.bSubNetOnly
 
             //Magic Code

@@ -85,8 +85,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return nRet;
             }
 
-            System.Text.Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
-
             //sEventOnvif.bEveRecExtend
 
             //Magic Code

@@ -87,8 +87,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             /* NX2.0以降拡張 */
             int val = 0;
-            // Only a UTF-8 encoding object; this method writes no strings.
-            Encoding e = Encoding.GetEncoding("utf-8");
 
             // File ID
             *((int*)pDat) = DataFileNx.SETUP_FILE_ID;

@@ -79,8 +79,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return ret;
             }
 
-            Encoding enc = System.Text.Encoding.GetEncoding("utf-8");
-
             *((int*)pDat) = Const.MAGIC_CODE;
 
             int work = 0;

@@ -115,7 +115,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			{
 				return ret;
 			}
-			System.Text.Encoding u8Enc = Encoding.GetEncoding("utf-8");	//UTF-8変換用
 			int nLoop = 0;
 
 			*(int*)pDat = -411113602; // 0xE77EE77E

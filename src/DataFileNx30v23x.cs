@@ -104,7 +104,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             {
                 return ret;
             }
-            System.Text.Encoding u8Enc = System.Text.Encoding.GetEncoding("utf-8");
 
             *(int*)pDat = -411113602; // 0xE77EE77E
             int nLoop = 0;

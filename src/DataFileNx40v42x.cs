@@ -45,9 +45,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             errCode = base.SaveBinNx(pDat, nFileSize, propRec);
             if (AcCode.NO_ERR != errCode) { return errCode; }
 
-            // Utf-8
-            Encoding u8 = Encoding.GetEncoding("utf-8");
-
             // vA.1.20より前のSWのとき
             {
                 // ファイルフォーマット
