@@ -165,11 +165,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal = new RecStructData("sDisplay.sMainMoni.sExt.bAlm1ScreenPlay", binValCont
+                var recData = new RecStructData("sDisplay.sMainMoni.sExt.bAlm1ScreenPlay", binValCont
                         , 6010014
                         , 6050000
                         , 6050089);
-                recProp.Add(strVal);
+                recProp.Add(recData);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N27_BYTE, (int)(*((byte*)pDat + 122908)), ref binValCont))
@@ -177,11 +177,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal2 = new RecStructData("sDetectFrame.bFrame", binValCont
+                var recData2 = new RecStructData("sDetectFrame.bFrame", binValCont
                         , 6010014
                         , 6050000
                         , 6050091);
-                recProp.Add(strVal2);
+                recProp.Add(recData2);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N27B2_BYTE, (int)(*((byte*)pDat + 122909)), ref binValCont))
@@ -189,11 +189,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal3 = new RecStructData("sDetectFrame.bDetermine", binValCont
+                var recData3 = new RecStructData("sDetectFrame.bDetermine", binValCont
                         , 6010014
                         , 6050000
                         , 6050091);
-                recProp.Add(strVal3);
+                recProp.Add(recData3);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N27B3_BYTE, (int)(*((byte*)pDat + 122910)), ref binValCont))
@@ -201,11 +201,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal4 = new RecStructData("sDetectFrame.bTrace", binValCont
+                var recData4 = new RecStructData("sDetectFrame.bTrace", binValCont
                         , 6010014
                         , 6050000
                         , 6050094);
-                recProp.Add(strVal4);
+                recProp.Add(recData4);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_MONILIVE_BYTE, (int)(*((byte*)pDat + 122900)), ref binValCont))
@@ -213,11 +213,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal5 = new RecStructData("sLiveMoniExt.bHdmiFixed", binValCont
+                var recData5 = new RecStructData("sLiveMoniExt.bHdmiFixed", binValCont
                         , 6010014
                         , 6050003
                         , 6050072);
-                recProp.Add(strVal5);
+                recProp.Add(recData5);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_MONILIVE_BYTE2, (int)(*((byte*)pDat + 122901)), ref binValCont))
@@ -225,11 +225,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal6 = new RecStructData("sLiveMoniExt.bHdmiResol", binValCont
+                var recData6 = new RecStructData("sLiveMoniExt.bHdmiResol", binValCont
                         , 6010014
                         , 6050003
                         , 6040042);
-                recProp.Add(strVal6);
+                recProp.Add(recData6);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N21_B12, (int)(*((byte*)pDat + 101040)), ref binValCont))
@@ -237,11 +237,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal7 = new RecStructData("sNWSetup.sNwBase.bHttpServer", binValCont
+                var recData7 = new RecStructData("sNWSetup.sNwBase.bHttpServer", binValCont
                         , 6010009
                         , 6030002
                         , 6040407);
-                recProp.Add(strVal7);
+                recProp.Add(recData7);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N30_B11, (int)(*((byte*)pDat + 111405)), ref binValCont))
@@ -249,11 +249,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal8 = new RecStructData("sNWSetup.sNwNtp.bServer", binValCont
+                var recData8 = new RecStructData("sNWSetup.sNwNtp.bServer", binValCont
                         , 6010009
                         , 6030002
                         , 6040406);
-                recProp.Add(strVal8);
+                recProp.Add(recData8);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N13_B33, (int)(*((byte*)pDat + 75698)), ref binValCont))
@@ -261,12 +261,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal9 = new RecStructData("sNW_Cam.sNwCamComExt.bOnvifH264VideoStrm", binValCont
+                var recData9 = new RecStructData("sNW_Cam.sNwCamComExt.bOnvifH264VideoStrm", binValCont
                         , 6010012
                         , 6030002
                         , 6030255
                         , 6030256);
-                recProp.Add(strVal9);
+                recProp.Add(recData9);
 
                 // A do/while is safe here because j starts at 0 and four levels always exist; the
                 // index stands as the Y value, with X and Z set to -1.
@@ -278,7 +278,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                         binValCont = string.Empty;
                     }
                     //追加
-                    var strVal10 = new RecStructData("sUserSetup.sLevel[" + j + "].bSnapShot", binValCont
+                    var recData10 = new RecStructData("sUserSetup.sLevel[" + j + "].bSnapShot", binValCont
                             , 6010016
                             , 6070017
                             , 6070029
@@ -286,20 +286,20 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                             , j    //Y
                             , -1   //Z
                             , 7);  //A
-                    recProp.Add(strVal10);
+                    recProp.Add(recData10);
                     j++;
                 } while (j < 4);
 
                 //取り込む
                 binValCont = GetStringUtf8((byte*)pDat + 122920, 9);
                 //追加
-                var strVal11 = new RecStructData("sCopyUsr.bPassword", binValCont
+                var recData11 = new RecStructData("sCopyUsr.bPassword", binValCont
                         , 6010016
                         , 6070026
                         , 6000255
                         , -1
                         , -1);
-                recProp.Add(strVal11);
+                recProp.Add(recData11);
             }
             return OK_CODE;
         }

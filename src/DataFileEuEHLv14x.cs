@@ -180,11 +180,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal = new RecStructData("sDisplay.sCommon.bFitVrtclFull", binValCont
+                var recData = new RecStructData("sDisplay.sCommon.bFitVrtclFull", binValCont
                         , 6010014
                         , 6050002
                         , 6050095);
-                recProp.Add(strVal);
+                recProp.Add(recData);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N29_CHANGEDISP_BYTE, (int)(*((byte*)pDat + 122831)), ref binValCont))
@@ -192,11 +192,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal2 = new RecStructData("sMaintenance.bBrwPlayResolve", binValCont
+                var recData2 = new RecStructData("sMaintenance.bBrwPlayResolve", binValCont
                         , 6010017
                         , 6080002
                         , 6080276);
-                recProp.Add(strVal2);
+                recProp.Add(recData2);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N33_LANBYTE, (int)(*((byte*)pDat + 122944)), ref binValCont))
@@ -204,11 +204,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal3 = new RecStructData("sPortAuth.bMode", binValCont
+                var recData3 = new RecStructData("sPortAuth.bMode", binValCont
                         , 6010009
                         , 6040410
                         , 6040415);
-                recProp.Add(strVal3);
+                recProp.Add(recData3);
 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N33B1_BYTE, (int)(*((byte*)pDat + 122945)), ref binValCont))
@@ -216,33 +216,33 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal4 = new RecStructData("sPortAuth.bEapMethod", binValCont
+                var recData4 = new RecStructData("sPortAuth.bEapMethod", binValCont
                         , 6010009
                         , 6040410
                         , 6040411);
-                recProp.Add(strVal4);
+                recProp.Add(recData4);
 
                 //取り込む
                 binValCont = GetStringUtf8((byte*)pDat + 122948, 33);
                 //追加
-                var strVal5 = new RecStructData("sPortAuth.bUserName", binValCont
+                var recData5 = new RecStructData("sPortAuth.bUserName", binValCont
                         , 6010009
                         , 6040410
                         , 6000254
                         , -1
                         , -1);
-                recProp.Add(strVal5);
+                recProp.Add(recData5);
 
                 //取り込む
                 binValCont= GetStringUtf8((byte*)pDat + 122984, 33);
                 //追加
-                var strVal6 = new RecStructData("sPortAuth.bPassword", binValCont
+                var recData6 = new RecStructData("sPortAuth.bPassword", binValCont
                         , 6010009
                         , 6040410
                         , 6000255
                         , -1
                         , -1);
-                recProp.Add(strVal6);
+                recProp.Add(recData6);
             }
             return OK_CODE;
         }

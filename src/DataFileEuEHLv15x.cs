@@ -175,34 +175,34 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal = new RecStructData("sMaintenance.bSetupErrDetect", binValCont
+                var recData = new RecStructData("sMaintenance.bSetupErrDetect", binValCont
                         , 6010017
                         , 6080026
                         , 6080277);
-                recProp.Add(strVal);
+                recProp.Add(recData);
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N34_MLT_AI_B0_BYTE, (int)(*((byte*)pDat + 123032)), ref binValCont))
                 {
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal2 = new RecStructData("sMltAi.bWriteMode", binValCont
+                var recData2 = new RecStructData("sMltAi.bWriteMode", binValCont
                                 ,6040437
                                 ,6040438
                                 ,-1);
-                recProp.Add(strVal2);
+                recProp.Add(recData2);
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N34_MLT_AI_B1_BYTE, (int)(*((byte*)pDat + 123033)), ref binValCont))
                 {
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal3 = new RecStructData("sMltAi.bPeriod_Human", binValCont
+                var recData3 = new RecStructData("sMltAi.bPeriod_Human", binValCont
                                 ,6040437
                                 ,6040439
                                 ,6040440
                                 ,6040441);
-                recProp.Add(strVal3);
+                recProp.Add(recData3);
                 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N34_MLT_AI_B2_BYTE, (int)(*((byte*)pDat + 123034)), ref binValCont))
@@ -210,12 +210,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal4 = new RecStructData("sMltAi.bPeriod_Vehicle", binValCont
+                var recData4 = new RecStructData("sMltAi.bPeriod_Vehicle", binValCont
                                 ,6040437
                                 ,6040439
                                 ,6040440
                                 ,6040442);
-                recProp.Add(strVal4);
+                recProp.Add(recData4);
                 
                 //取り込む
                 if (0 != recPropDef.GetString((int)StIdNm.ID_MBE_N34_MLT_AI_B3_BYTE, (int)(*((byte*)pDat + 123035)), ref binValCont))
@@ -223,11 +223,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     binValCont = string.Empty;
                 }
                 //追加
-                var strVal5 = new RecStructData("sMltAi.bDel_Hour", binValCont
+                var recData5 = new RecStructData("sMltAi.bDel_Hour", binValCont
                                 ,6040437
                                 ,6040439
                                 ,6040443);
-                recProp.Add(strVal5);
+                recProp.Add(recData5);
                 
                 // The do/while emits exactly 16 rows, numbered bCam[0] to bCam[15].
                 do
@@ -238,11 +238,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                         binValCont = string.Empty;
                     }
                     //追加
-                    var strVal6 = new RecStructData("sMltAi.bCam[" + count_val + "]", binValCont
+                    var recData6 = new RecStructData("sMltAi.bCam[" + count_val + "]", binValCont
                                     , 6040437
                                     , 6040445
                                     , -1);
-                    recProp.Add(strVal6);
+                    recProp.Add(recData6);
                     count_val = count_val + 1;
                 } while (count_val < 16);
 
