@@ -155,8 +155,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 				}
 				resultCheckFirmFile.Version = strRes;
 			}
-			char[] cH = new char[1] { '_' };
-			strArr = fileName.Split(cH);
+			char[] splitChars = new char[1] { '_' };
+			strArr = fileName.Split(splitChars);
 			// Split always returns at least one element, so this never skips a name without '_'.
 			if (1 > strArr.Length)
 			{
@@ -233,8 +233,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			{
 				// Only the integer part is compared for 9; a 9.x file beats any maximum below 2.x
 				// and loses to any 2.x or higher, otherwise normal ordering applies.
-				int dVersion = (int)firmVerUpInfo.m_dVersion;
-				if ((dVersion == 9 && (int)maxVersion.m_dVersion < 2) || (dVersion != 9 && IsMaxVersionForCommonType(maxVersion, firmVerUpInfo)))
+				int majorVersion = (int)firmVerUpInfo.m_dVersion;
+				if ((majorVersion == 9 && (int)maxVersion.m_dVersion < 2) || (majorVersion != 9 && IsMaxVersionForCommonType(maxVersion, firmVerUpInfo)))
 				{
 					retbool = true;
 				}

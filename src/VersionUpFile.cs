@@ -196,11 +196,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
 
             buf = null;
-            foreach (string ver in verTxtPaths)
+            foreach (string verTxtPath in verTxtPaths)
             {
                 // A path missing from the archive is not an error here; the loop just moves on to
                 // the next path.
-                dllRetCode = m_gzipFileCtrl.GetFile(ver, ref buf);
+                dllRetCode = m_gzipFileCtrl.GetFile(verTxtPath, ref buf);
                 isSuccessed = FileCtrl.IsSuccess(dllRetCode);
                 if (true == isSuccessed)
                 {
@@ -305,33 +305,33 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             // on a part with no digits, since it is given an empty string.
             int dllRetCode;
             int length;
-            string work = null;
-            string version = null;
+            string strMajor = null;
+            string strMinor = null;
 
-            version = null;
-            work = string.Empty;
-            version = string.Empty;
+            strMinor = null;
+            strMajor = string.Empty;
+            strMinor = string.Empty;
 
             // バージョンを取得
-            dllRetCode = GetVersion(verUpFileType, modelNo, ref work, ref version);
+            dllRetCode = GetVersion(verUpFileType, modelNo, ref strMajor, ref strMinor);
 
             if (IsSuccess(dllRetCode))
             {
                 // 安全対策として、マイナー部の2文字目が数値以外の場合、
                 // 強制的に9を代入する（EX:"1.a"=> "1.9"）
-                length = version.Length;
+                length = strMinor.Length;
                 // A letter in the second place of the minor part is raised to 9, e.g. "2a" becomes
                 // "29", so a letter release sorts after the digit releases with the same first
                 // digit.
-                if (2 <= length && !char.IsDigit(version[1]))
+                if (2 <= length && !char.IsDigit(strMinor[1]))
                 {
-                    version = version[0] + "9";
+                    strMinor = strMinor[0] + "9";
                 }
 
                 // メジャー部を数値化
-                major = Convert.ToInt32(RemoveCharExceptForNumeric(work));
+                major = Convert.ToInt32(RemoveCharExceptForNumeric(strMajor));
                 // マイナー部を数値化
-                minor = Convert.ToInt32(RemoveCharExceptForNumeric(version));
+                minor = Convert.ToInt32(RemoveCharExceptForNumeric(strMinor));
 
                 return MakeDllRetCode(3000, 3000);
             }
@@ -400,18 +400,18 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                         if (3 <= splitVersion.Length)
                         {
                             int splitVersionNum = 0;
-                            string splitMinorVersion = splitVersion.Substring(0, 1);
-                            if (true == char.IsDigit(splitMinorVersion[0]))
+                            string splitMajorText = splitVersion.Substring(0, 1);
+                            if (true == char.IsDigit(splitMajorText[0]))
                             {
-                                splitVersionNum = Convert.ToInt32(splitMinorVersion);
+                                splitVersionNum = Convert.ToInt32(splitMajorText);
                             }
                             // The rest after the first digit is cut to at most two digits, e.g.
                             // "v1.005" gives "1.00" and "v12.3" gives "1.23".
-                            string splitMajorVersion = splitVersion.Substring(1);
-                            splitMajorVersion = RemoveCharExceptForNumeric(splitMajorVersion);
-                            if (2 < splitMajorVersion.Length)
-                                splitMajorVersion = splitMajorVersion.Substring(0, 2);
-                            splitVersion = string.Format("{0:d}.{1:s}", splitVersionNum, splitMajorVersion);
+                            string splitMinorText = splitVersion.Substring(1);
+                            splitMinorText = RemoveCharExceptForNumeric(splitMinorText);
+                            if (2 < splitMinorText.Length)
+                                splitMinorText = splitMinorText.Substring(0, 2);
+                            splitVersion = string.Format("{0:d}.{1:s}", splitVersionNum, splitMinorText);
                             // Formatting as "{0}.{1}" would double the dot when the rest of the
                             // string still starts with a dot; this collapses it.
                             splitVersion = splitVersion.Replace("..", ".");
@@ -426,9 +426,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
             }
 
-            // A folder file name has no known device kind, so the kind is invalid and the mode
+            // A folder file name has no known device kind, so the kind is invalid and the model
             // number is -1.
-            result = new ResultCheckFirmwareFileName(eSaDeviceKinds.SADEVICE_INVALID, (int)(-1), splitVersion, splitString);
+            result = new ResultCheckFirmwareFileName(eSaDeviceKinds.SADEVICE_INVALID, -1, splitVersion, splitString);
 
             return MakeDllRetCode(3000, 3000);
         }
@@ -448,11 +448,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return MakeDllRetCode(3004, 3013);
             }
 
-            int modeNumber = 0;
-            char sepalit = '\0';
+            int majorNumber = 0;
+            char separator = '\0';
             string version = null;
             string minorVersion = null;
-            string[] windows = null;
+            string[] versionParts = null;
 
 
             // バージョンで始まっているパターン VER0P0
@@ -496,12 +496,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     // 最初に現れた数字以外の文字を区切り文字とする
                     if (version[i] < '0' || version[i] > '9')
                     {
-                        sepalit = version[i];
+                        separator = version[i];
                         break;  //for文から抜けます
                     }
                 }
-                windows = version.Split(sepalit);
-                if (windows.Length < 2)
+                versionParts = version.Split(separator);
+                if (versionParts.Length < 2)
                 {
                     return MakeDllRetCode(3004, 3013);
                 }
@@ -512,7 +512,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
 
             // メジャー部を数値化
-            var major = windows[0];
+            var major = versionParts[0];
             if (false == string.IsNullOrEmpty(major))
             {
                 var len = major.Length;
@@ -523,14 +523,14 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                         major = major.Substring(i);
                         if (1 <= major.Length)
                         {
-                            modeNumber = Convert.ToInt32(RemoveCharExceptForNumeric(major));
+                            majorNumber = Convert.ToInt32(RemoveCharExceptForNumeric(major));
                             break;
                         }
                     }
                 }
             }
 
-            var minor = windows[1];
+            var minor = versionParts[1];
             if (false == string.IsNullOrEmpty(minor))
             {
                 minorVersion = RemoveCharExceptForNumeric(minor);
@@ -540,10 +540,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     minorVersion = minorVersion.Substring(0, 2);
                 }
             }
-            version = string.Format("{0:d}.{1:s}", modeNumber, minorVersion);
+            version = string.Format("{0:d}.{1:s}", majorNumber, minorVersion);
             version = version.Replace("..", ".");
 
-            result = new ResultCheckFirmwareFileName(eSaDeviceKinds.SADEVICE_INVALID, (int)(-1), version, windows);
+            result = new ResultCheckFirmwareFileName(eSaDeviceKinds.SADEVICE_INVALID, -1, version, versionParts);
 
             return MakeDllRetCode(3000, 3000);
         }
@@ -936,9 +936,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             String[] arrSplitFilename = null;
             String splitVersion;
             int length;
-            int yearIndex;
-            int modelNumber = (-1);
-            int modeNumber = (-1);
+            int versionIndex;
+            int deviceKind = (-1);
+            int modelNo = (-1);
 
             // 拡張子チェック
             string extends = Path.GetExtension(m_versionUpFileName);
@@ -958,8 +958,8 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return MakeDllRetCode(3004, 3013);
             }
 
-            modelNumber = (int)eSaDeviceKinds.SADEVICE_INVALID;
-            modeNumber = (-1);
+            deviceKind = (int)eSaDeviceKinds.SADEVICE_INVALID;
+            modelNo = (-1);
 
             // マルチモデル用ファイル名（MULTI/PTZを含む）の場合は、機種名部分を結合する
             if (3 == arrSplitFilename.Length)
@@ -977,10 +977,10 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             string model = arrSplitFilename[0];
             // If the name does not convert to a model directly, it is mapped through its firmware
             // name and tried once more before the name is rejected.
-            if (false == DeviceInfoBasic.ChangeModelNo(model, ref modelNumber, ref modeNumber))
+            if (false == DeviceInfoBasic.ChangeModelNo(model, ref deviceKind, ref modelNo))
             {
                 string modelFromFirmware = DeviceInfoBasic.GetModelNameByFirmware(model);
-                if (false == DeviceInfoBasic.ChangeModelNo(modelFromFirmware, ref modelNumber, ref modeNumber))
+                if (false == DeviceInfoBasic.ChangeModelNo(modelFromFirmware, ref deviceKind, ref modelNo))
                 {
                     return MakeDllRetCode(3004, 3015);
                 }
@@ -988,7 +988,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             splitVersion = string.Empty;
 
-            if (((int)eSaDeviceKinds.SADEVICE_RECORDER == modelNumber) || ((int)eSaDeviceKinds.SADEVICE_CAMERA == modelNumber))
+            if (((int)eSaDeviceKinds.SADEVICE_RECORDER == deviceKind) || ((int)eSaDeviceKinds.SADEVICE_CAMERA == deviceKind))
             {
                 // 拡張子を除いたVerの部分を抜き出す
                 if (1 < arrSplitFilename.Length)
@@ -997,7 +997,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     splitVersion = splitVersion.Split('(')[0];          // v1.00
                 }
             }
-            else if ((int)eSaDeviceKinds.SADEVICE_DV == modelNumber)
+            else if ((int)eSaDeviceKinds.SADEVICE_DV == deviceKind)
             {
                 // 増設デバイスのファイル判定
                 if (0 < arrSplitFilename.Length)
@@ -1015,11 +1015,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     {
                         fileName = fileName.Substring(0, marchIndex);
                     }
-                    yearIndex = fileName.LastIndexOf("N", StringComparison.CurrentCultureIgnoreCase);
+                    versionIndex = fileName.LastIndexOf("N", StringComparison.CurrentCultureIgnoreCase);
                     // Index値0も許可
-                    if (0 <= yearIndex)
+                    if (0 <= versionIndex)
                     {
-                        splitVersion = fileName.Substring(yearIndex);
+                        splitVersion = fileName.Substring(versionIndex);
                     }
                 }
             }
@@ -1040,15 +1040,15 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                         if (3 <= splitVersion.Length)
                         {
                             int splitVersionNum = 0;
-                            string splitMinorVersion = splitVersion.Substring(0, 1);
-                            if (true == char.IsDigit(splitMinorVersion[0]))
+                            string splitMajorText = splitVersion.Substring(0, 1);
+                            if (true == char.IsDigit(splitMajorText[0]))
                             {
-                                splitVersionNum = Convert.ToInt32(splitMinorVersion);
+                                splitVersionNum = Convert.ToInt32(splitMajorText);
                             }
-                            string splitMajorVersion = splitVersion.Substring(1);
+                            string splitMinorText = splitVersion.Substring(1);
                             // Unlike the folder check, the minor is not cut to two digits here, so
                             // "v1.005" gives "1.005".
-                            splitVersion = string.Format("{0:d}.{1:s}", splitVersionNum, splitMajorVersion);
+                            splitVersion = string.Format("{0:d}.{1:s}", splitVersionNum, splitMinorText);
                             splitVersion = splitVersion.Replace("..", ".");
                             isFound = true;
                         }
@@ -1061,7 +1061,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
             }
 
-            result = new ResultCheckFirmwareFileName((eSaDeviceKinds)modelNumber, modeNumber, splitVersion, arrSplitFilename);
+            result = new ResultCheckFirmwareFileName((eSaDeviceKinds)deviceKind, modelNo, splitVersion, arrSplitFilename);
 
             return MakeDllRetCode(3000, 3000);
         }
@@ -1090,7 +1090,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 return MakeDllRetCode(3004, 3013);
             }
 
-            result = new ResultCheckFirmwareFileName(eSaDeviceKinds.SADEVICE_INVALID, (int)(-1), string.Empty, arrSplitFilename);
+            result = new ResultCheckFirmwareFileName(eSaDeviceKinds.SADEVICE_INVALID, -1, string.Empty, arrSplitFilename);
 
             return MakeDllRetCode(3000, 3000);
         }
@@ -1145,7 +1145,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 targetValue = string.Format("{0}.{1}", strMajor, strMinor);
             }
 
-            result = new ResultCheckFirmwareFileName(eSaDeviceKinds.SADEVICE_INVALID, (int)(-1), targetValue, arrSplitFilename);
+            result = new ResultCheckFirmwareFileName(eSaDeviceKinds.SADEVICE_INVALID, -1, targetValue, arrSplitFilename);
 
             return MakeDllRetCode(3000, 3000);
         }
