@@ -195,30 +195,30 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             }
 
             uint nwords;
-            uint mantissa = 0;  // 32bit / 2byte
-            uint exponent = 0;  // 32bit / 2byte
+            uint evenWordSum = 0;  // 32bit / 2byte
+            uint oddWordSum = 0;  // 32bit / 2byte
             _32byte_index = 0;
             nwords = nbytes >> 1;
 
-            //Calculate mantissa
+            //Calculate the two word sums
             if (nwords >= 2)
             {
                 uint _32byte_tmp = nwords - 1;
                 do
                 {
-                    mantissa += *(ushort*)(buf + (_32byte_index * 2));
-                    exponent += *(ushort*)((buf + (_32byte_index * 2)) + 2);
+                    evenWordSum += *(ushort*)(buf + (_32byte_index * 2));
+                    oddWordSum += *(ushort*)((buf + (_32byte_index * 2)) + 2);
                     _32byte_index = _32byte_index + 2;
                 } while (_32byte_index < _32byte_tmp);
             }
 
-            //Calculate exponent
+            //Add the word left over
             if (_32byte_index < nwords)
             {
                 sum += *(ushort*)(buf + (_32byte_index * 2));
             }
 
-            sum = exponent + mantissa + sum;
+            sum = oddWordSum + evenWordSum + sum;
 
             // A trailing odd byte is added unshifted, into the low half.
             if ((nbytes & 1) != 0)
