@@ -182,7 +182,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         unsafe private ushort SETUP_getCksumBad(byte* data, uint nbytes)
         {
             uint sum = 0;
-            uint _32byte_index;
+            uint wordIndex;
 
             byte* buf = data;
             // If the data starts at an odd address, its first byte is added shifted into the high
@@ -197,25 +197,25 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             uint nwords;
             uint evenWordSum = 0;  // 32bit / 2byte
             uint oddWordSum = 0;  // 32bit / 2byte
-            _32byte_index = 0;
+            wordIndex = 0;
             nwords = nbytes >> 1;
 
             //Calculate the two word sums
             if (nwords >= 2)
             {
-                uint _32byte_tmp = nwords - 1;
+                uint loopLimit = nwords - 1;
                 do
                 {
-                    evenWordSum += *(ushort*)(buf + (_32byte_index * 2));
-                    oddWordSum += *(ushort*)((buf + (_32byte_index * 2)) + 2);
-                    _32byte_index = _32byte_index + 2;
-                } while (_32byte_index < _32byte_tmp);
+                    evenWordSum += *(ushort*)(buf + (wordIndex * 2));
+                    oddWordSum += *(ushort*)((buf + (wordIndex * 2)) + 2);
+                    wordIndex = wordIndex + 2;
+                } while (wordIndex < loopLimit);
             }
 
             //Add the word left over
-            if (_32byte_index < nwords)
+            if (wordIndex < nwords)
             {
-                sum += *(ushort*)(buf + (_32byte_index * 2));
+                sum += *(ushort*)(buf + (wordIndex * 2));
             }
 
             sum = oddWordSum + evenWordSum + sum;

@@ -287,12 +287,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			s_IntermediateVersionList = intermediateVersionList;
 		}
 
-		public FirmVerUpInfo GetMaxFirmVerUpInfoByLimitVersion(string firewareName, double limitVersion)
+		public FirmVerUpInfo GetMaxFirmVerUpInfoByLimitVersion(string firmwareName, double limitVersion)
 		{
 			FirmVerUpInfo versionInfo = null;
-			if (m_FirmVerUpInfosFilesDic != null && m_FirmVerUpInfosFilesDic.ContainsKey(firewareName))
+			if (m_FirmVerUpInfosFilesDic != null && m_FirmVerUpInfosFilesDic.ContainsKey(firmwareName))
 			{
-				foreach (FirmVerUpInfo info in m_FirmVerUpInfosFilesDic[firewareName])
+				foreach (FirmVerUpInfo info in m_FirmVerUpInfosFilesDic[firmwareName])
 				{
 					// Exact double equality, so the limit must match the parsed version exactly;
 					// the first match in list order is returned.
@@ -307,11 +307,11 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			return versionInfo;
 		}
 
-		public Dictionary<double, FirmVerUpInfo> GetIntermediateFirmVerUpInfo(string firewareName, bool isIntermediateVersion)
+		public Dictionary<double, FirmVerUpInfo> GetIntermediateFirmVerUpInfo(string firmwareName, bool isIntermediateVersion)
 		{
-			if (m_MaxIntermediateVersionFilesDic != null && m_MaxIntermediateVersionFilesDic.ContainsKey(firewareName))
+			if (m_MaxIntermediateVersionFilesDic != null && m_MaxIntermediateVersionFilesDic.ContainsKey(firmwareName))
 			{
-				Dictionary<bool, Dictionary<double, FirmVerUpInfo>> dic = m_MaxIntermediateVersionFilesDic[firewareName];
+				Dictionary<bool, Dictionary<double, FirmVerUpInfo>> dic = m_MaxIntermediateVersionFilesDic[firmwareName];
 				if (dic.ContainsKey(isIntermediateVersion))
 				{
 					return dic[isIntermediateVersion];
@@ -320,9 +320,9 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			return null;
 		}
 
-		public FirmVerUpInfo GetIntermediateFirmVerUpInfo(string firewareName, bool isIntermediateVersion, double dVersion)
+		public FirmVerUpInfo GetIntermediateFirmVerUpInfo(string firmwareName, bool isIntermediateVersion, double dVersion)
 		{
-			Dictionary<double, FirmVerUpInfo> value = GetIntermediateFirmVerUpInfo(firewareName, isIntermediateVersion);
+			Dictionary<double, FirmVerUpInfo> value = GetIntermediateFirmVerUpInfo(firmwareName, isIntermediateVersion);
 			if (value != null && value.ContainsKey(dVersion))
 			{
 				return value[dVersion];
@@ -330,13 +330,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 			return null;
 		}
 
-		public FirmVerUpInfo GetNormalFirmVerUpInfo(string firewareName, double min, double max)
+		public FirmVerUpInfo GetNormalFirmVerUpInfo(string firmwareName, double min, double max)
 		{
 			FirmVerUpInfo versionInfo = null;
-			if (m_FirmVerUpInfosFilesDic != null && m_FirmVerUpInfosFilesDic.ContainsKey(firewareName))
+			if (m_FirmVerUpInfosFilesDic != null && m_FirmVerUpInfosFilesDic.ContainsKey(firmwareName))
 			{
 				double dVersion = 0.0;
-				foreach (FirmVerUpInfo info in m_FirmVerUpInfosFilesDic[firewareName])
+				foreach (FirmVerUpInfo info in m_FirmVerUpInfosFilesDic[firmwareName])
 				{
 					double dTargetVersion = info.m_dVersion;
 					// Inclusive range on both ends; on equal versions the earlier entry in the

@@ -642,7 +642,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 ModelRecorder.HD250, ModelRecorder.HD310,
                 ModelRecorder.HD200
             };
-            ModelRecorder serachModel = ModelRecorder.INVALID;
+            ModelRecorder searchModel = ModelRecorder.INVALID;
             // Every model is tried and the last one that succeeds wins, so an HD model that
             // succeeds overrides ND300 or ND100. versionSystem keeps the text from the last
             // successful read.
@@ -651,13 +651,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 dllRetCode = systemFile.GetVersion(VersionUpFileType.System, srcModels[i], ref versionSystem);
                 if (true == IsSuccess(dllRetCode))
                 {
-                    serachModel = srcModels[i];
+                    searchModel = srcModels[i];
                 }
             }
 
-            if (ModelRecorder.INVALID != serachModel)
+            if (ModelRecorder.INVALID != searchModel)
             {
-                dllRetCode = CanVersionUpExtendUnit(eSaDeviceKinds.SADEVICE_RECORDER, (int)serachModel, versionSystem);
+                dllRetCode = CanVersionUpExtendUnit(eSaDeviceKinds.SADEVICE_RECORDER, (int)searchModel, versionSystem);
                 if (false == IsSuccess(dllRetCode))
                 {
                     return MakeDllRetCode(3006, 3031);
@@ -1007,13 +1007,13 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     // Replace removes every copy of the extension text, not only the one at the
                     // end.
                     fileName = fileName.Replace(Path.GetExtension(fileName), "");
-                    int marchIndex;
+                    int matchIndex;
                     // The version is taken from the last "N", after cutting at the last "M". A
                     // name with no "N" gives no version, but the check still succeeds.
-                    marchIndex = fileName.LastIndexOf("M", StringComparison.CurrentCultureIgnoreCase);
-                    if (0 <= marchIndex)
+                    matchIndex = fileName.LastIndexOf("M", StringComparison.CurrentCultureIgnoreCase);
+                    if (0 <= matchIndex)
                     {
-                        fileName = fileName.Substring(0, marchIndex);
+                        fileName = fileName.Substring(0, matchIndex);
                     }
                     versionIndex = fileName.LastIndexOf("N", StringComparison.CurrentCultureIgnoreCase);
                     // Index値0も許可
