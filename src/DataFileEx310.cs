@@ -97,7 +97,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             // At most 33 encoded bytes are copied, and the rest of the 33-byte field is cleared.
             propRec.GetValue(1068, ref strVal);
-            abStr = new byte[(enc.GetByteCount(strVal))];
             abStr = enc.GetBytes(strVal);
             ii = 0;
             pPtr = ((byte*)(pDat) + 479892);
@@ -108,7 +107,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             } while (ii < 33);
 
             propRec.GetValue(1069, ref strVal);
-            abStr = new byte[(enc.GetByteCount(strVal))];
             abStr = enc.GetBytes(strVal);
             ii = 0;
             pPtr = ((byte*)(pDat) + 479928);

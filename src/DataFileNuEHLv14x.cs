@@ -104,14 +104,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             propRec.GetValue(1068, ref strWk);
             // At most 33 bytes are copied, and the rest of the field is cleared. A longer string
             // is cut off, possibly in the middle of a UTF-8 character.
-            abytWk = new byte[utf8Encoding.GetByteCount(strWk)];
             abytWk = utf8Encoding.GetBytes(strWk);
             for (nPos = 0; nPos < 0x21; nPos++)
             {
                 *((byte*)((long)(pDat) + 122948 + nPos)) = (nPos < abytWk.Length) ? abytWk[nPos] : (byte)0;
             }
             propRec.GetValue(1069, ref strWk);
-            abytWk = new byte[utf8Encoding.GetByteCount(strWk)];
             abytWk = utf8Encoding.GetBytes(strWk);
             for (nLen = 0; nLen < 0x21; nLen++)
             {

@@ -187,7 +187,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                     *((byte*)pDat + 0x1D2D4 + i * 0x144 + j) = byteFileName[j];
                 }
                 propRec.GetValue(992, i, ref strVal);
-                byteFileName = new byte[e.GetByteCount(strVal)];
                 byteFileName = e.GetBytes(strVal);
                 // Text is copied only up to the field length and with no terminator added. A
                 // shorter new string leaves the old trailing bytes in place, and an empty string
@@ -228,7 +227,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
 
                 propRec.GetValue(999, i, ref strVal);
-                byteFileName = new byte[e.GetByteCount(strVal)];
                 byteFileName = e.GetBytes(strVal);
                 if (byteFileName.Length > 0)
                 {
@@ -240,7 +238,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 }
 
                 propRec.GetValue(1000, i, ref strVal);
-                byteFileName = new byte[e.GetByteCount(strVal)];
                 byteFileName = e.GetBytes(strVal);
                 if (byteFileName.Length > 0)
                 {
@@ -260,7 +257,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             *((sbyte*)pDes) = (sbyte)val;
 
             propRec.GetValue(1002, ref strVal);
-            byteFileName = new byte[e.GetByteCount(strVal)];
             byteFileName = e.GetBytes(strVal);
             if (byteFileName.Length > 0)
             {

@@ -92,8 +92,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             propRec.GetValue((int)StructId.LSID_Snmp_UserName,
                 ref str);
-            byte[] data = new byte[enc.GetByteCount(str)];
-            data = enc.GetBytes(str);
+            byte[] data = enc.GetBytes(str);
             work = 0;
             int copyLen = FitUtf8Length(data, 33);
             {
@@ -107,7 +106,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
 
             propRec.GetValue((int)StructId.LSID_Snmp_UserPass,
                 ref str);
-            data = new byte[enc.GetByteCount(str)];
             data = enc.GetBytes(str);
             int i = 0;
             copyLen = FitUtf8Length(data, 33);

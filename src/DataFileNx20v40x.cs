@@ -141,8 +141,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 string str = null;
                 propRec.GetValue((int)StructId.LSID_TIndex_AlarmSet,
                     nCnt, ref str);
-                byte[] data = new byte[enc.GetByteCount(str)];
-                data = enc.GetBytes(str);
+                byte[] data = enc.GetBytes(str);
                 work = 0;
                 int copyLen = FitUtf8Length(data, 49);
                 if (0 < copyLen)

@@ -227,7 +227,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
                 // Only as many bytes as the string encodes to are copied, at most 256. Bytes past
                 // that are left as they were in pDat and are not zeroed. A null name from GetValue
                 // would throw here.
-                getByteBuf = new byte[enc.GetByteCount(str)];
                 getByteBuf = enc.GetBytes(str);
                 // The limit cuts by byte count, so a multibyte UTF-8 character can be split at the
                 // 256-byte boundary.
@@ -268,7 +267,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
                     *((byte*)((ulong)ptr - (ulong)sizeof(byte) * 64) + j) = buf[j];
                 }
                 propRec.GetValue( RecProperty_e.E_REC_SETUP_ADDR_SERVER_LIST_F_serverFriendName, i, ref str );
-                getByteBuf = new byte[enc.GetByteCount(str)];
                 getByteBuf = enc.GetBytes(str);
                 // The limit is 33 bytes, while the port field is written 36 bytes in, which leaves
                 // 3 bytes between the two fields.
@@ -279,7 +277,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
                     }
                 }
                 propRec.GetValue( RecProperty_e.E_REC_SETUP_ADDR_SERVER_LIST_F_portNo, i, ref str );
-                getByteBuf = new byte[enc.GetByteCount(str)];
                 getByteBuf = enc.GetBytes(str);
                 getByteBufLength = Math.Min(getByteBuf.Length, 33);
                 if (0 < getByteBufLength) {

@@ -75,7 +75,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO {
             // Password bytes past the encoded length are not cleared, so a shorter new password
             // leaves the tail of the old one in the buffer unless the buffer was clear to begin
             // with.
-            getByteBuf = new byte[enc.GetByteCount(str)];
             getByteBuf = enc.GetBytes(str);
             getByteBufLength = Math.Min(getByteBuf.Length, 33);
             if (0 < getByteBufLength) {

@@ -109,11 +109,7 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 {
                     string bName;
                     propRec.GetValue(RecPropPara.RP_SEC_SEXT_ALARM_S_ALARM_ARRAY_B_NAME, no, out bName);
-                    // This first array is replaced by the next line; only the bytes from GetBytes
-                    // are copied.
-                    byte[] u8Buf = new byte[u8.GetByteCount(bName)];
-
-                    u8Buf = u8.GetBytes(bName);
+                    byte[] u8Buf = u8.GetBytes(bName);
                     int nLength = 0;
 
                     {

@@ -139,7 +139,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             //-------------------------------
             propRec.GetValue(1068, ref str);
             // At most 33 encoded bytes are copied, and the rest of the 33-byte field is cleared.
-            baStr = new byte[encoding.GetByteCount(str)];
             baStr = encoding.GetBytes(str);
             ptr = ((byte*)pDat + 479892);
 
@@ -155,7 +154,6 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
             //-------------------------------
             propRec.GetValue(1069, ref str);
             // Same copy rule as the ID.
-            baStr = new byte[encoding.GetByteCount(str)];
             baStr = encoding.GetBytes(str);
             ptr = ((byte*)pDat + 479928);
 
